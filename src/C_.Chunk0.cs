@@ -187,6 +187,7 @@ namespace DorraLix
 
     public enum RowActionType
     {
+        None = -1,
         GetBalanceOnly = 0,
         GetTransOnly = 1,
         GetTransAndBalance = 2

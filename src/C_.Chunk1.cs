@@ -13,6 +13,8 @@ namespace DorraLix
     {
         string GetBankIdList(string pRowEndCharacter);
 
+        string GetBankIdListWide();
+
         string GetAccountNumber([MarshalAs(UnmanagedType.SysInt)] int pBankId, [MarshalAs(UnmanagedType.BStr)] string pCurrencyCode);
 
         string GetBankPages2([MarshalAs(UnmanagedType.SysInt)] int pBankId, [MarshalAs(UnmanagedType.SysInt)] int pStartDate, [MarshalAs(UnmanagedType.BStr)] string pAccountNumber, [MarshalAs(UnmanagedType.VariantBool)] bool pEnableChooseAccount, [MarshalAs(UnmanagedType.BStr)] string pCurrencyCode);

@@ -17,8 +17,12 @@ namespace DorraLix
         FlagFound = 2,
     }
 
+    /// <summary>
+    /// Trace sits below every threshold the Logger accepts, so it reaches tempLog.txt only.
+    /// </summary>
     public enum LoggingEventLevel
     {
+        Trace = -1,
         None = 0,
         Information = 1,
         Warning = 2,

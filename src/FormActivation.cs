@@ -350,13 +350,13 @@ namespace DorraLix
 		{
 			int		_Token;
 			// Cancelled is treated as "no token yet", not as a failure.
-			ReturnCode	_Result = _Service.GetCustomerTokenByGuid(_GUID.ToString(), out _Token);
+			QuadazaBankPagesWebService.ReturnCode	_Result = _Service.GetCustomerTokenByGuid(_GUID.ToString(), out _Token);
 
 			switch (_Result)
 			{
-				case ReturnCode.Success:
+				case QuadazaBankPagesWebService.ReturnCode.Success:
 					return _Token;
-				case ReturnCode.Failure:
+				case QuadazaBankPagesWebService.ReturnCode.Failure:
 					_Logger.Log("FormActivation.GetToken", LoggingEventLevel.Error, "Cannot get token from web service");
 					txtToken.Hide();
 					// Shifts the label right by 128 to take the space the hidden text box leaves.
@@ -364,7 +364,7 @@ namespace DorraLix
 					labelPanelToken.Text = "נא למסור לנציג השרות:";
 					labelToken.Text = "המערכת לא הצליחה לקבל את הקוד!";
 					break;
-				case ReturnCode.Cancelled:
+				case QuadazaBankPagesWebService.ReturnCode.Cancelled:
 					// Six digits (100000 to 999998, upper bound exclusive), so the "###-###"
 					// format always gives 3+3 digits.
 					_Token = _RandomGenerator.Next(100000, 999999);
@@ -372,9 +372,9 @@ namespace DorraLix
 					_Result = _Service.InsertCustomerToken(_GUID, _Token);
 					switch (_Result)
 					{
-						case ReturnCode.Success:
+						case QuadazaBankPagesWebService.ReturnCode.Success:
 							return _Token;
-						case ReturnCode.Failure:
+						case QuadazaBankPagesWebService.ReturnCode.Failure:
 							_Logger.Log("FormActivation.GetToken", LoggingEventLevel.Error, "Web service cannot insert token");
 							txtToken.Hide();
 							labelPanelToken.Location = new Point(labelPanelToken.Location.X+128, labelPanelToken.Location.Y);

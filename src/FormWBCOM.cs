@@ -8,23 +8,6 @@ using System.Net;
 namespace DorraLix
 {
     /// <summary>
-    /// COM contract of FormWBCOM. Changing it changes the COM-visible interface for existing
-    /// callers.
-    /// </summary>
-    interface InterfaceWB
-    {
-        string GetBankIdList(string rowEndCharacter);
-        string GetBankIdListWide();
-        string GetAccountNumber(int pBankId, string pCurrencyCode);
-        string GetBankAndCCPages(bool pComCall, int pBankId, int pStartDate, int pEndDate, string pAccountNumber, bool pEnableChooseAccount, string pCurrencyCode, string pCCIdentification, bool pSaveAs, bool pPrint);
-
-        string GetBankPages2(int pBankId, int pStartDate, string pAccountNumber, bool pEnableChooseAccount, string pCurrencyCode);
-        string GetBankPages(int pBankId, int pStartDate, int pEndDate, string pAccountNumber, bool pEnableChooseAccount, string pCurrencyCode);
-
-        void FormWB_Focus();
-    }
-
-    /// <summary>
     ///   Module to connect to Quadaza software.
     ///   Shows a browser form simulating the bank website and enable retrieving bank pages from it.
     ///   <para>Responsible for preparing the parameters for the form and passing them properly.</para>

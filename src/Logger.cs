@@ -10,6 +10,7 @@ namespace DorraLix
 		private const String INFOPREFIX = "  Information!\t";
 		private const String WARNINGPREFIX = "  Warning!\t";
 		private const String ERRORPREFIX = "  Error!\t";
+		private const String TRACEPREFIX = "  Trace!\t";
 //ReSharper restore InconsistentNaming
 
 		private LoggingEventLevel m_EventLevelsToLog = LoggingEventLevel.Error;
@@ -94,6 +95,9 @@ namespace DorraLix
 				case LoggingEventLevel.OverrideAsWarning:
 				case LoggingEventLevel.Warning:
 					strLogLine = strLogLine + WARNINGPREFIX + source + "\t" + message;
+					break;
+				case LoggingEventLevel.Trace:
+					strLogLine = strLogLine + TRACEPREFIX + source + "\t" + message;
 					break;
 			}
 			// Every level except None always goes to tempLog.txt, including ConfidentialError and

@@ -469,7 +469,7 @@ namespace DorraLix
             {
                 if (_cells.GetValue(_positions[DATECELL].CellPosition) == null)
                 {
-                    if (pEmptyCellActionType == EmptyCellActionType.Fail)
+                    if (pEmptyCellActionType == EmptyCellActionType.Abort)
                     {
                         throw new System.Exception("null cell value on cell #" + _positions[DATECELL].CellPosition.ToString());
                     }
