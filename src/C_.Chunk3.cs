@@ -7,6 +7,7 @@ namespace DorraLix
     {
         int NavigationStep { get; set; }
         bool Initialized { get; } 
+        bool ShowWB { get; }
         string Text { get; }
         string Name { get; }
         string ProductVersion { get; } 

@@ -2,9 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Collections;
 using System.Windows.Forms;
-using ProtectTheRivka;
 using mshtml;
-using DorraLix.MatafDataSetTableAdapters;
 
 namespace DorraLix
 {

@@ -48,7 +48,7 @@ namespace DorraLix
                 // The index entry is dropped so the loop below sees only name/value pairs. The
                 // array is passed by ref, so the recursive sibling check further down receives the
                 // array without the index and cannot recurse again on it.
-                FileManager.RemoveArrayMembers<string>(ref attributes, attributes.Length - 1, 1, ref errorString);
+                FileManager.RemoveArrayMembers(ref attributes, attributes.Length - 1, 1, ref errorString);
                 if (errorString != "")
                 {
                     _Logger.Log("Navigation.MatchElementAttributes", LoggingEventLevel.Error, errorString);

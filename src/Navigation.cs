@@ -11,7 +11,7 @@ using System.Threading;
 
 namespace DorraLix
 {
-    public class Navigation
+    public partial class Navigation
     {
         private WebBrowser	_WebBrowser;
         private System.Windows.Forms.Timer		_Timer;
@@ -47,6 +47,62 @@ namespace DorraLix
         private DateTime _ProcessStart;
         private string _LoginAction;
         public static ReturnCode _ReturnCode;
+
+        // Run parameters, from the form's constructor arguments.
+        private string _AccountNumber;
+        private int _DaysForStartDate;
+        private int _DaysForEndDate;
+        private bool _EnableChooseAccount;
+        private string _CCIdentification;
+        private bool _IsCreditCard;
+        private bool _SaveAs;
+        private bool _Print;
+
+        // Licence and environment.
+        private static Guid _ActiveGuid;
+        private static int _DaysToExpiration;
+        private const int EXPIRATIONWARNINGDAYS = 10;
+        private bool _Is64BitOperatingSystem = Environment.Is64BitOperatingSystem;
+        private int _ExtraTimeFromFile; // milliseconds, DorraLix.ini [Navigation] ExtraTime
+        private int _ExtendedWaitTimesFromDB;
+        private bool _WriteHNtoLog;
+        private ArrayList _SkipSteps;
+        private string _culture = "he-IL";
+        private string _LoginSubmitElemDef;
+
+        // Per-run state.
+        private bool _ProcessingPages;
+        private HtmlElement _PrevStepElem;
+        private System.Collections.Generic.Dictionary<string, string> _TableParameters;
+        private RowSelectParametersDictionary _RowSelectParameters;
+        private ArrayList _CellPositions;
+        private DataTable _CellNavigationTable;
+        private bool _TransactionsInHtmlTable;
+        private ArrayList _BankPagesResultList;
+        private string _BankPagesStartDate;
+        private string _ActualStartDateValue;
+        private Balance _CurrentBalance;
+        private decimal balance;
+        private int _PageCounter;
+        private int _RestartCounter;
+        private int _ReReadCounter;
+        private int _MaxReReadIterations;
+        private bool _WroteClientActivityLog;
+        private HoldingNavigationCommand _HoldingNavigation;
+        private int _CurrentNavigationRangeIndex;
+        private bool _ShowLblWait;
+
+        // Wait management.
+        private string _LoadMsgId = string.Empty;
+        private int _LoadMsgState;
+        private short _LoadMsgStates;
+        private int _LoadMsgCycles;
+        private decimal _LoadMsgDecimalValue;
+        private LoadMsgAlgorithm _LoadMsgAlg;
+        private int _LoadMsgStep = -1; // no step waits yet
+        private string _LoadMsgOperator;
+        private int _LoadMsgIntValue;
+        private TimeSpan _LoadMsgTimeout;
         public bool WebBrowserShow { get { return _Form.ShowWB; } }
         public Logger Logger { get { return _Logger; } }
 
@@ -303,6 +359,281 @@ namespace DorraLix
             if (!WebBrowserShow)
                 _Form.HideWB();
             _Timer.Start();
+        }
+
+        /// <summary>
+        /// For the bank lists only.
+        /// </summary>
+        public Navigation()
+        {
+            _Service = new BankPagesService();
+            _Logger = new Logger(LoggingEventLevel.Information);
+        }
+
+        /// <summary>
+        /// Starts a run for a form: reads the bank's login details and opens its login page. The
+        /// day offsets count from today, negative meaning days back.
+        /// </summary>
+        internal Navigation(FormsInterface form, WebBrowser webBrowser, System.Windows.Forms.Timer timer, Logger logger, int bankId,
+            int daysForStartDate, int daysForEndDate, string accountNumber, bool enableChooseAccount, string currencyCode,
+            string ccIdentification, bool saveAs, bool print)
+        {
+            _Form = form;
+            _WebBrowser = webBrowser;
+            _Timer = timer;
+            _Logger = logger;
+            _Service = new BankPagesService();
+            _BankId = bankId;
+            _DaysForStartDate = daysForStartDate;
+            _DaysForEndDate = daysForEndDate;
+            _AccountNumber = accountNumber;
+            _EnableChooseAccount = enableChooseAccount;
+            _CurrencyCode = currencyCode;
+            _CCIdentification = ccIdentification;
+            _IsCreditCard = !String.IsNullOrEmpty(ccIdentification);
+            _SaveAs = saveAs;
+            _Print = print;
+            _NavigationStep = -1;
+            _NavigationRanges = new ArrayList();
+            _SkipSteps = new ArrayList();
+
+            string extraTime;
+            if (FileManager.GetValueByKey(GetType().Namespace + ".ini", "[Navigation]", "ExtraTime", out extraTime) == ReturnCode.Success)
+                int.TryParse(extraTime, out _ExtraTimeFromFile);
+
+            _SuccessLoginUrlTable = _Service.getSuccessLoginUrls(bankId);
+            DataTable loginDetails = _Service.getLoginDetailsByBankId(ref bankId);
+            if (loginDetails != null && loginDetails.Rows.Count > 0)
+            {
+                DataRow row = loginDetails.Rows[0];
+                _LoginSubmitElemDef = row["Login_Submit_Element"].ToString();
+                _LoginAction = row["Login_Action"].ToString();
+                _SelectAccountManually = row["Select_Account_Manually"].Equals(true);
+                _SingleAccount = row["Single_Account"].Equals(true);
+            }
+
+            _WebBrowser.DocumentCompleted += WebBrowser_DocumentCompleted;
+            _Timer.Tick += Timer_Tick;
+            _WebBrowser.Navigate(_Service.getLoginUrlByBankId(_BankId));
+        }
+
+        public string GetBankIdList(string rowEndCharacter)
+        {
+            return _Service.getBankIdList(rowEndCharacter);
+        }
+
+        public string GetBankIdListWide()
+        {
+            return _Service.getBankIdListWide();
+        }
+
+        /// <summary>
+        /// The folder of DorraLix.dll, or null with the reason in error.
+        /// </summary>
+        public static string GetApplicationPath(out string error)
+        {
+            error = "";
+            try
+            {
+                return System.IO.Path.GetDirectoryName(typeof(Navigation).Assembly.Location);
+            }
+            catch (Exception e)
+            {
+                error = e.Message;
+                return null;
+            }
+        }
+
+        /// <summary>
+        /// The licence check before a run. The installation's key is a GUID kept in the registry.
+        /// A valid licence goes on; within EXPIRATIONWARNINGDAYS of expiry FormActivation asks
+        /// first and only its OK goes on. Anything else shows the mandatory FormActivation and
+        /// refuses the run.
+        /// </summary>
+        internal static bool IsLicenceValid(Logger logger)
+        {
+            string error = "";
+            // RegistryRead upper-cases the value name; the value is written so under that name,
+            // since Mono's registry, unlike Windows', tells case apart.
+            string key = FileManager.RegistryRead(Microsoft.Win32.Registry.CurrentUser, @"Software\DorraLix", "Key", ref error);
+            if (key == null)
+            {
+                key = Guid.NewGuid().ToString();
+                FileManager.RegistryWrite(Microsoft.Win32.Registry.CurrentUser, @"Software\DorraLix", "KEY", key, ref error);
+            }
+            _ActiveGuid = new Guid(key);
+
+            BankPagesService service = new BankPagesService();
+            int customerId;
+            string description;
+            int status;
+            QuadazaBankPagesWebService.ReturnCode result = service.GetCustomerDetailsByKey(key, true, out _DaysToExpiration, out customerId, out description, out status);
+            bool valid = result == QuadazaBankPagesWebService.ReturnCode.Success && status == 1 && _DaysToExpiration >= 0;
+            if (!valid || _DaysToExpiration <= EXPIRATIONWARNINGDAYS)
+            {
+                using (FormActivation form = new FormActivation(_DaysToExpiration, customerId, _ActiveGuid, description, status, logger, service))
+                {
+                    if (form.ShowDialog() != DialogResult.OK || !valid)
+                    {
+                        logger.Log("Navigation.IsLicenceValid", LoggingEventLevel.Warning, "Run refused by the licence check: " + result.ToString() + ", status " + status.ToString() + ", " + _DaysToExpiration.ToString() + " days");
+                        return false;
+                    }
+                }
+            }
+            service.UpdateCustomerLastLogin(_ActiveGuid);
+            return true;
+        }
+
+        /// <summary>
+        /// Makes appPath the working folder, where the logs and DorraLix.ini are, and starts the
+        /// log there; null when that fails.
+        /// </summary>
+        internal static Logger CreateLogger(string appPath)
+        {
+            try
+            {
+                Environment.CurrentDirectory = appPath;
+                return new Logger(LoggingEventLevel.Information);
+            }
+            catch (Exception)
+            {
+                return null;
+            }
+        }
+
+        public static bool ErrorGettingPages
+        {
+            get { return _ReturnCode == ReturnCode.ErrorGettingPages; }
+        }
+
+        public bool ProcessingPages
+        {
+            get { return _ProcessingPages; }
+            set { _ProcessingPages = value; }
+        }
+
+        private void WebBrowser_DocumentCompleted(object sender, WebBrowserDocumentCompletedEventArgs e)
+        {
+            // After login the timer drives the steps.
+            if (_LoginUrlId != 0)
+                return;
+            if (!_LoginSubmitElemFound && !String.IsNullOrEmpty(_LoginSubmitElemDef))
+            {
+                HtmlElement submit = GetElementByIdOrAttributes(_LoginSubmitElemDef, false, ElementAssociation.NULL);
+                if (submit != null)
+                {
+                    submit.Click += Element_Click;
+                    _LoginSubmitElem = new ArrayList();
+                    _LoginSubmitElem.Add(submit);
+                    _LoginSubmitElemFound = true;
+                }
+            }
+            if (IsSuccessLogin(_BankId, _WebBrowser.Url.ToString()) != 0 && !_WaitForManualAccountSelection)
+                NavigateStart();
+            EndRunIfOver();
+        }
+
+        private void Element_Click(object sender, HtmlElementEventArgs e)
+        {
+            OnSubmitElement_Click();
+        }
+
+        private void Timer_Tick(object sender, EventArgs e)
+        {
+            _Timer.Stop();
+            if (_LoginUrlId == 0)
+            {
+                if (_LoginAction == "Timer.Start" && IsSuccessLogin(_BankId, _WebBrowser.Url.ToString()) != 0 && !_WaitForManualAccountSelection)
+                    NavigateStart();
+            }
+            else
+            {
+                // While a step waits, the next tick asks again. ExecuteNavigateBatchSteps lifts a
+                // hold, so a held run only shows the Continue button, whose click lifts it.
+                bool canContinue = CanContinueAfterWaiting(ref _ShowLblWait);
+                if (_HoldingNavigation == HoldingNavigationCommand.Hold)
+                    NavigateBatchSteps();
+                else
+                    ExecuteNavigateBatchSteps(canContinue);
+                if (!canContinue)
+                    _Timer.Start();
+                if (_Form is FormWB)
+                    ((FormWB)_Form).ShowLblWait(_ShowLblWait);
+            }
+            EndRunIfOver();
+        }
+
+        /// <summary>
+        /// Once the run has started and stopped processing pages, hands the rows and the balance
+        /// to the form and closes it.
+        /// </summary>
+        internal void EndRunIfOver()
+        {
+            if (_LoginUrlId == 0 || _WaitForManualAccountSelection || ProcessingPages)
+                return;
+            _Timer.Stop();
+            _NavigationStep = -1;
+            if (_Form is FormWB)
+            {
+                ((FormWB)_Form).bankPagesResult = BuildResultString(_BankPagesResultList);
+                ((FormWB)_Form).balance = balance;
+            }
+            ((Form)_Form).Close();
+        }
+
+        /// <summary>
+        /// The value of the element the last step found, e.g. the account chosen in a select.
+        /// </summary>
+        internal string PrevStepElemValue
+        {
+            get { return _PrevStepElem == null ? "" : _PrevStepElem.GetAttribute("value"); }
+        }
+
+        /// <summary>
+        /// Runs the logout rows from the current step on, as StopProcess does, without offering to
+        /// send the log.
+        /// </summary>
+        internal void Logout()
+        {
+            _NavigationStep = GetLogoutRowIndex();
+            if (_NavigationStep > -1)
+                NavigateBatchSteps();
+            _Timer.Stop();
+        }
+
+        private bool StopProcess()
+        {
+            return StopProcess(1);
+        }
+
+        private bool RestartProcess()
+        {
+            return RestartProcess(1);
+        }
+
+        internal HtmlElement GetElementById(string id, bool inCurrentFrame)
+        {
+            return GetElementById(id, inCurrentFrame, true);
+        }
+
+        internal HtmlElement GetElementById(string id)
+        {
+            return GetElementById(id, _UseCurrent_Frame, true);
+        }
+
+        private HtmlElement GetElementByDynamicId(string elementDef)
+        {
+            return GetElementByDynamicId(elementDef, _UseCurrent_Frame, true);
+        }
+
+        internal ArrayList GetElementByAttributes(HtmlElementCollection ElemCollection, string[] attributes, ref bool found, bool singleResult)
+        {
+            return GetElementByAttributes(ElemCollection, attributes, ref found, singleResult, ElementAssociation.NULL);
+        }
+
+        private HtmlElement GetRowAsHtmlElement(HtmlElement table, mshtml.IHTMLElement row_)
+        {
+            return GetRowAsHtmlElement(table, row_, 0);
         }
     }
 }

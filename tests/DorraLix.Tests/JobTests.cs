@@ -1,0 +1,204 @@
+extern alias swf;
+using System;
+using System.IO;
+using Xunit;
+using Forms = swf::System.Windows.Forms;
+
+namespace DorraLix.Tests
+{
+    /// <summary>
+    /// The jobs of FormWBCOM against the running stand-in service and bank site. A fetch begins
+    /// behind the licence check, on a bare form; the test plays the user on the bank's pages.
+    /// </summary>
+    public class JobTests
+    {
+        private readonly string _folder;
+
+        public JobTests()
+        {
+            _folder = Path.Combine(Path.GetTempPath(), "DorraLixTests", Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(_folder);
+            Environment.CurrentDirectory = _folder;
+        }
+
+        /// <summary>
+        /// Runs run (which shows the dialogs) while act is called on every tick with the newest
+        /// open form; after the time limit every open form is closed.
+        /// </summary>
+        internal static void WhileDialogs(Action run, Action<Forms.Form> act)
+        {
+            DateTime start = DateTime.Now;
+            using (Forms.Timer timer = new Forms.Timer())
+            {
+                timer.Interval = 100;
+                timer.Tick += delegate
+                {
+                    Forms.FormCollection open = Forms.Application.OpenForms;
+                    if (open.Count == 0)
+                        return;
+                    if (DateTime.Now - start > TimeSpan.FromSeconds(60))
+                    {
+                        for (int i = open.Count - 1; i >= 0; i--)
+                            open[i].Close();
+                        return;
+                    }
+                    act(open[open.Count - 1]);
+                };
+                timer.Start();
+                run();
+            }
+        }
+
+        /// <summary>
+        /// Types on the login page once it shows, as the user does.
+        /// </summary>
+        internal static void LogIn(Forms.Form form)
+        {
+            Forms.Control[] found = form.Controls.Find("webBrowser", true);
+            if (found.Length == 0)
+                return;
+            System.Windows.Forms.WebBrowser browser = (System.Windows.Forms.WebBrowser)found[0];
+            if (browser.ReadyState != Forms.WebBrowserReadyState.Complete || !browser.Url.ToString().EndsWith("-login.html"))
+                return;
+            browser.Document.GetElementById("user").SetAttribute("value", "user");
+            browser.Document.GetElementById("password").SetAttribute("value", "secret");
+            browser.Document.GetElementById("loginButton").InvokeMember("click");
+        }
+
+        private FormWB StartFetch(int bankId, string account, string currency, string card, bool saveAs)
+        {
+            FormWB form = new FormWB();
+            form.InitializeLogger(_folder);
+            form.Initialize(bankId, -30, 0, account, true, currency, card, saveAs, false);
+            return form;
+        }
+
+        [Fact]
+        public void GetBankPagesReadsBothTablePagesAfterTheLogin()
+        {
+            FormWB form = StartFetch(1, "12-345-222333", "ILS", "", false);
+            WhileDialogs(() => form.ShowDialog(), LogIn);
+
+            Assert.Equal(ReturnCode.Success, Navigation._ReturnCode);
+            Assert.Equal(11000.00m, form.balance);
+            Assert.Equal(string.Join(Environment.NewLine,
+                "0\t14/01/2024\t0.00\t8500.00\t1001\tSalary\t0",
+                "0\t15/01/2024\t1200.50\t0.00\t1002\tRent\t0",
+                "0\t16/01/2024\t99.90\t0.00\t1003\tSupermarket\t0",
+                "0\t20/01/2024\t350.00\t0.00\t1004\tElectricity\t0",
+                "0\t25/01/2024\t0.00\t150.40\t1005\tRefund\t0"), form.bankPagesResult);
+        }
+
+        [Fact]
+        public void GetBankAndCCPagesHoldsForSaveAsUntilContinueIsPressed()
+        {
+            FormWB form = StartFetch(2, "", "ILS", "7312", true);
+            bool held = false;
+            WhileDialogs(() => form.ShowDialog(), delegate(Forms.Form open)
+            {
+                LogIn(open);
+                Forms.Control continueButton = open.Controls.Find("btnContinue", true)[0];
+                if (continueButton.Visible)
+                {
+                    held = true;
+                    ((Forms.Button)continueButton).PerformClick();
+                }
+            });
+
+            Assert.True(held);
+            Assert.Equal(ReturnCode.Success, Navigation._ReturnCode);
+            Assert.Equal(string.Join(Environment.NewLine,
+                "0\t14/01/2024\t-120.50\t0.00\t55501\tBook Store\t0",
+                "0\t18/01/2024\t-42.00\t0.00\t55502\tCoffee House\t0",
+                "0\t22/01/2024\t0.00\t20.00\t55503\tBook Store\t0"), form.bankPagesResult);
+        }
+
+        [Fact]
+        public void GetAccountNumberGivesTheAccountTheUserChose()
+        {
+            FormGetAccount form = new FormGetAccount();
+            form.InitializeLogger(_folder);
+            form.Initialize(1, "ILS");
+            WhileDialogs(() => form.ShowDialog(), delegate(Forms.Form open)
+            {
+                LogIn(open);
+                if (form.EnableBtnChooseAccount)
+                {
+                    System.Windows.Forms.WebBrowser browser = (System.Windows.Forms.WebBrowser)open.Controls.Find("webBrowser", true)[0];
+                    browser.Document.GetElementById("account").SetAttribute("selectedIndex", "1");
+                    ((Forms.Button)open.Controls.Find("btnChooseAccount", true)[0]).PerformClick();
+                }
+            });
+
+            Assert.Equal("1;12-345-222333", (int)Navigation._ReturnCode + ";" + form.AccountNumber);
+        }
+
+        [Fact]
+        public void TheBankListsComeFromTheService()
+        {
+            FormWBCOM com = new FormWBCOM();
+            Assert.Equal("1\tStand-in Bank|2\tStand-in Card Issuer|", com.GetBankIdList("|"));
+            Assert.Equal("1\tStand-in Bank\tBank\thttp://localhost:50156/bank/bank1-login.html\r\n"
+                + "2\tStand-in Card Issuer\tCreditCard\thttp://localhost:50156/bank/bank2-login.html", com.GetBankIdListWide());
+        }
+
+        [Fact]
+        public void GetProductVersionGivesMajorMinorBuild()
+        {
+            Assert.Equal("1.0.0", new FormWBCOM().GetProductVersion());
+        }
+
+        [Fact]
+        public void FormWB_FocusRestoresTheMinimizedDialog()
+        {
+            using (FormWB form = new FormWB())
+            {
+                form.Show();
+                form.WindowState = Forms.FormWindowState.Minimized;
+                new FormWBCOM().FormWB_Focus();
+                Assert.Equal(Forms.FormWindowState.Normal, form.WindowState);
+            }
+        }
+
+        [Fact]
+        public void NoLoginCountsWhileNoSuccessRowHasTheRunsCurrency()
+        {
+            // bank 1 has success rows in ILS and USD only.
+            FormWB form = StartFetch(1, "12-345-222333", "EUR", "", false);
+            int ticksAfterLogin = 0;
+            WhileDialogs(() => form.ShowDialog(), delegate(Forms.Form open)
+            {
+                LogIn(open);
+                System.Windows.Forms.WebBrowser browser = (System.Windows.Forms.WebBrowser)open.Controls.Find("webBrowser", true)[0];
+                if (browser.Url != null && browser.Url.ToString().Contains("bank1-accounts.html") && ++ticksAfterLogin > 10)
+                    open.Close();
+            });
+
+            Assert.Null(form.bankPagesResult);
+            Assert.False(File.Exists("tempLog.txt") && File.ReadAllText("tempLog.txt").Contains("indicating success"));
+        }
+
+        [Fact]
+        public void AFailingStepRestartsTwiceThenStopsRunningTheLogoutAfterTheLogIsSent()
+        {
+            string serverLog = Path.Combine(Path.GetDirectoryName(new Uri(typeof(JobTests).Assembly.CodeBase).LocalPath), "..", "..", "..", "..", "..", "stubs", "BankPagesServer", "server.log");
+            int sent = File.Exists(serverLog) ? File.ReadAllText(serverLog).Split(new[] { " SaveLogToDB " }, StringSplitOptions.None).Length : 1;
+            // bank 1's steps in USD click an element that the page does not have.
+            FormWB form = StartFetch(1, "12-345-222333", "USD", "", false);
+            WhileDialogs(() => form.ShowDialog(), delegate(Forms.Form open)
+            {
+                LogIn(open);
+                // The offer to send the log is answered Yes.
+                if (!(open is FormWB))
+                    open.DialogResult = Forms.DialogResult.Yes;
+            });
+
+            string log = File.ReadAllText("tempLog.txt");
+            Assert.Equal(ReturnCode.NavigationException, Navigation._ReturnCode);
+            Assert.Contains("Restarting the navigation process for the 2nd time", log);
+            Assert.DoesNotContain("3th time", log);
+            Assert.Contains("NavigationId=1; ActionType=2 (InvokeEventsOnElementById); elementDef=logout", log);
+            Assert.Equal(sent + 1, File.ReadAllText(serverLog).Split(new[] { " SaveLogToDB " }, StringSplitOptions.None).Length);
+        }
+    }
+}
