@@ -564,12 +564,13 @@ namespace DorraLix
         }
 
         /// <summary>
-        /// Once the run has started and stopped processing pages, hands the rows and the balance
-        /// to the form and closes it.
+        /// Once the run has started and stopped processing pages, or ran past its last step (as
+        /// one with an error does), hands the rows and the balance to the form and closes it.
         /// </summary>
         internal void EndRunIfOver()
         {
-            if (_LoginUrlId == 0 || _WaitForManualAccountSelection || ProcessingPages)
+            if (_LoginUrlId == 0 || _WaitForManualAccountSelection
+                || (ProcessingPages && _NavigationStep < _NavigationTable.Rows.Count))
                 return;
             _Timer.Stop();
             _NavigationStep = -1;
