@@ -54,15 +54,21 @@ namespace DorraLix.Tests
         /// </summary>
         internal static void LogIn(Forms.Form form)
         {
-            Forms.Control[] found = form.Controls.Find("webBrowser", true);
-            if (found.Length == 0)
-                return;
-            System.Windows.Forms.WebBrowser browser = (System.Windows.Forms.WebBrowser)found[0];
-            if (browser.ReadyState != Forms.WebBrowserReadyState.Complete || !browser.Url.ToString().EndsWith("-login.html"))
+            System.Windows.Forms.WebBrowser browser = Browser(form);
+            if (browser == null || browser.ReadyState != Forms.WebBrowserReadyState.Complete || !browser.Url.ToString().EndsWith("-login.html"))
                 return;
             browser.Document.GetElementById("user").SetAttribute("value", "user");
             browser.Document.GetElementById("password").SetAttribute("value", "secret");
             browser.Document.GetElementById("loginButton").InvokeMember("click");
+        }
+
+        /// <summary>
+        /// The form's browser, or null for a form without one (a message box).
+        /// </summary>
+        private static System.Windows.Forms.WebBrowser Browser(Forms.Form form)
+        {
+            Forms.Control[] found = form.Controls.Find("webBrowser", true);
+            return found.Length == 0 ? null : (System.Windows.Forms.WebBrowser)found[0];
         }
 
         private FormWB StartFetch(int bankId, string account, string currency, string card, bool saveAs)
@@ -124,7 +130,7 @@ namespace DorraLix.Tests
                 LogIn(open);
                 if (form.EnableBtnChooseAccount)
                 {
-                    System.Windows.Forms.WebBrowser browser = (System.Windows.Forms.WebBrowser)open.Controls.Find("webBrowser", true)[0];
+                    System.Windows.Forms.WebBrowser browser = Browser(open);
                     browser.Document.GetElementById("account").SetAttribute("selectedIndex", "1");
                     ((Forms.Button)open.Controls.Find("btnChooseAccount", true)[0]).PerformClick();
                 }
@@ -169,7 +175,7 @@ namespace DorraLix.Tests
             WhileDialogs(() => form.ShowDialog(), delegate(Forms.Form open)
             {
                 LogIn(open);
-                System.Windows.Forms.WebBrowser browser = (System.Windows.Forms.WebBrowser)open.Controls.Find("webBrowser", true)[0];
+                System.Windows.Forms.WebBrowser browser = Browser(open);
                 if (browser.Url != null && browser.Url.ToString().Contains("bank1-accounts.html") && ++ticksAfterLogin > 10)
                     open.Close();
             });
