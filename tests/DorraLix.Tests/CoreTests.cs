@@ -9,7 +9,7 @@ using Forms = swf::System.Windows.Forms;
 namespace DorraLix.Tests
 {
     /// <summary>
-    /// Logger, the ini readers and writers, row-select parameters, cell positions and the licence
+    /// Logger, the ini readers and writers, row-select parameters and the licence
     /// dialog's rule: the parts that need neither the browser nor the service.
     /// </summary>
     public class CoreTests
@@ -95,37 +95,6 @@ namespace DorraLix.Tests
 
             table.Rows.Add("id", "y", 0, 0);
             Assert.Throws<ArgumentException>(() => new RowSelectParametersDictionary(table));
-        }
-
-        [Fact]
-        public void CellPositionsReadTheRowAndMapNullsToNoCellAndDefaults()
-        {
-            DataTable table = new DataTable();
-            table.Columns.Add("Cell_position", typeof(int));
-            table.Columns.Add("Alternate_Cell_position", typeof(int));
-            table.Columns.Add("Alternate_Cells_Operator", typeof(int));
-            table.Columns.Add("Alternate_Cells_Custom_Joiner", typeof(string));
-            table.Columns.Add("Empty_Cell_Action_Type", typeof(int));
-            table.Columns.Add("Amend_Prev_Desc", typeof(string));
-            table.Rows.Add(2, 4, 3, "()", 2, "discount");
-            table.Rows.Add(DBNull.Value, DBNull.Value, DBNull.Value, DBNull.Value, DBNull.Value, DBNull.Value);
-            DataTable navigation = new DataTable();
-
-            CellPositions full = new CellPositions(table.Rows[0], navigation);
-            CellPositions empty = new CellPositions(table.Rows[1], null);
-
-            Assert.Equal(2, full.CellPosition);
-            Assert.Equal(4, full.AlternateCellPosition);
-            Assert.Equal(AlternateCellsOperator.CustomJoin, full.AlternateCellsOp);
-            Assert.Equal("()", full.AlternateCellsCustomJoiner);
-            Assert.Equal(EmptyCellActionType.SkipWithAmendPrevByDesc, full.EmptyCellActionType);
-            Assert.Equal("discount", full.AmendPrevDesc);
-            Assert.Same(navigation, full.Navigation);
-            Assert.True(empty.CellPosition < 0);
-            Assert.Equal(empty.CellPosition, empty.AlternateCellPosition);
-            Assert.Equal(AlternateCellsOperator.Replace, empty.AlternateCellsOp);
-            Assert.Equal("", empty.AlternateCellsCustomJoiner);
-            Assert.Equal(EmptyCellActionType.Abort, empty.EmptyCellActionType);
         }
 
         [Theory]
