@@ -71,11 +71,11 @@ namespace DorraLix.Tests
             return found.Length == 0 ? null : (System.Windows.Forms.WebBrowser)found[0];
         }
 
-        private FormWB StartFetch(int bankId, string account, string currency, string card, bool saveAs)
+        private FormWB StartFetch(int bankId, string account, string currency, string card, bool saveAs, bool print = false)
         {
             FormWB form = new FormWB();
             form.InitializeLogger(_folder);
-            form.Initialize(bankId, -30, 0, account, true, currency, card, saveAs, false);
+            form.Initialize(bankId, -30, 0, account, true, currency, card, saveAs, print);
             return form;
         }
 
@@ -95,23 +95,25 @@ namespace DorraLix.Tests
                 "0\t25/01/2024\t0.00\t150.40\t1005\tRefund\t0"), form.bankPagesResult);
         }
 
-        [Fact]
-        public void GetBankAndCCPagesHoldsForSaveAsUntilContinueIsPressed()
+        [Theory]
+        [InlineData(true, false, "שמירת התנועות")]
+        [InlineData(false, true, "הדפסת התנועות")]
+        public void GetBankAndCCPagesHoldsForSaveAsOrPrintUntilContinueIsPressed(bool saveAs, bool print, string waitText)
         {
-            FormWB form = StartFetch(2, "", "ILS", "7312", true);
-            bool held = false;
+            FormWB form = StartFetch(2, "", "ILS", "7312", saveAs, print);
+            string holds = "";
             WhileDialogs(() => form.ShowDialog(), delegate(Forms.Form open)
             {
                 LogIn(open);
                 Forms.Control continueButton = open.Controls.Find("btnContinue", true)[0];
                 if (continueButton.Visible)
                 {
-                    held = true;
+                    holds += open.Controls.Find("lblWait", true)[0].Text + " " + Path.GetFileName(Browser(open).Url.LocalPath) + ";";
                     ((Forms.Button)continueButton).PerformClick();
                 }
             });
 
-            Assert.True(held);
+            Assert.Equal(waitText + " bank2-transactions.html;", holds);
             Assert.Equal(ReturnCode.Success, Navigation._ReturnCode);
             Assert.Equal(string.Join(Environment.NewLine,
                 "0\t14/01/2024\t-120.50\t0.00\t55501\tBook Store\t0",
