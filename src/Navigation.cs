@@ -514,9 +514,18 @@ namespace DorraLix
 
         private void WebBrowser_DocumentCompleted(object sender, WebBrowserDocumentCompletedEventArgs e)
         {
-            // After login the timer drives the steps.
+            // After login the timer drives the steps. A run that waits for the user's own account
+            // choice goes on from the page that the choice opened.
             if (_LoginUrlId != 0)
+            {
+                if (_WaitForManualAccountSelection)
+                {
+                    _WaitForManualAccountSelection = false;
+                    NavigateStart();
+                    EndRunIfOver();
+                }
                 return;
+            }
             if (!_LoginSubmitElemFound && !String.IsNullOrEmpty(_LoginSubmitElemDef))
             {
                 HtmlElement submit = GetElementByIdOrAttributes(_LoginSubmitElemDef, false, ElementAssociation.NULL);
@@ -549,9 +558,13 @@ namespace DorraLix
             else
             {
                 // While a step waits, the next tick asks again. ExecuteNavigateBatchSteps lifts a
-                // hold, so a held run only shows the Continue button, whose click lifts it.
+                // hold, so a held run only shows the Continue button, whose click lifts it. The
+                // steps inside the current range run here; ExecuteNavigateBatchSteps moves a step
+                // past it on to the next range.
                 bool canContinue = CanContinueAfterWaiting(ref _ShowLblWait);
-                if (_HoldingNavigation == HoldingNavigationCommand.Hold)
+                if (_HoldingNavigation == HoldingNavigationCommand.Hold
+                    || (canContinue && _CurrentNavigationRange != null && _WebBrowser.ReadyState == WebBrowserReadyState.Complete
+                        && _NavigationStep >= _CurrentNavigationRange.From && _NavigationStep <= _CurrentNavigationRange.To))
                     NavigateBatchSteps();
                 else
                     ExecuteNavigateBatchSteps(canContinue);

@@ -79,20 +79,51 @@ namespace DorraLix.Tests
             return form;
         }
 
-        [Fact]
-        public void GetBankPagesReadsBothTablePagesAfterTheLogin()
+        /// <summary>
+        /// The rows of bank 1's two transaction pages.
+        /// </summary>
+        private static readonly string Bank1Rows = string.Join(Environment.NewLine,
+            "0\t14/01/2024\t0.00\t8500.00\t1001\tSalary\t0",
+            "0\t15/01/2024\t1200.50\t0.00\t1002\tRent\t0",
+            "0\t16/01/2024\t99.90\t0.00\t1003\tSupermarket\t0",
+            "0\t20/01/2024\t350.00\t0.00\t1004\tElectricity\t0",
+            "0\t25/01/2024\t0.00\t150.40\t1005\tRefund\t0");
+
+        // Bank 4 runs its steps in two ranges (StartAt) on bank 1's pages.
+        [Theory]
+        [InlineData(1)]
+        [InlineData(4)]
+        public void GetBankPagesReadsBothTablePagesAfterTheLogin(int bankId)
         {
-            FormWB form = StartFetch(1, "12-345-222333", "ILS", "", false);
+            FormWB form = StartFetch(bankId, "12-345-222333", "ILS", "", false);
             WhileDialogs(() => form.ShowDialog(), LogIn);
 
             Assert.Equal(ReturnCode.Success, Navigation._ReturnCode);
             Assert.Equal(11000.00m, form.balance);
-            Assert.Equal(string.Join(Environment.NewLine,
-                "0\t14/01/2024\t0.00\t8500.00\t1001\tSalary\t0",
-                "0\t15/01/2024\t1200.50\t0.00\t1002\tRent\t0",
-                "0\t16/01/2024\t99.90\t0.00\t1003\tSupermarket\t0",
-                "0\t20/01/2024\t350.00\t0.00\t1004\tElectricity\t0",
-                "0\t25/01/2024\t0.00\t150.40\t1005\tRefund\t0"), form.bankPagesResult);
+            Assert.Equal(Bank1Rows, form.bankPagesResult);
+        }
+
+        [Fact]
+        public void AManualAccountChoiceGoesOnFromThePageThatTheUserOpened()
+        {
+            // Bank 3 waits on the accounts page for the user to choose the account and press Show.
+            FormWB form = StartFetch(3, "12-345-222333", "ILS", "", false);
+            bool chosen = false;
+            WhileDialogs(() => form.ShowDialog(), delegate(Forms.Form open)
+            {
+                LogIn(open);
+                System.Windows.Forms.WebBrowser browser = Browser(open);
+                if (!chosen && browser != null && browser.ReadyState == Forms.WebBrowserReadyState.Complete
+                    && browser.Url.ToString().Contains("bank1-accounts.html"))
+                {
+                    chosen = true;
+                    browser.Document.GetElementById("account").SetAttribute("selectedIndex", "1");
+                    browser.Document.GetElementById("show").InvokeMember("click");
+                }
+            });
+
+            Assert.Equal(ReturnCode.Success, Navigation._ReturnCode);
+            Assert.Equal(Bank1Rows, form.bankPagesResult);
         }
 
         [Theory]
@@ -145,9 +176,12 @@ namespace DorraLix.Tests
         public void TheBankListsComeFromTheService()
         {
             FormWBCOM com = new FormWBCOM();
-            Assert.Equal("1\tStand-in Bank|2\tStand-in Card Issuer|", com.GetBankIdList("|"));
+            Assert.Equal("1\tStand-in Bank|2\tStand-in Card Issuer|3\tStand-in Bank, manual account choice|4\tStand-in Bank, step ranges|",
+                com.GetBankIdList("|"));
             Assert.Equal("1\tStand-in Bank\tBank\thttp://localhost:50156/bank/bank1-login.html\r\n"
-                + "2\tStand-in Card Issuer\tCreditCard\thttp://localhost:50156/bank/bank2-login.html", com.GetBankIdListWide());
+                + "2\tStand-in Card Issuer\tCreditCard\thttp://localhost:50156/bank/bank2-login.html\r\n"
+                + "3\tStand-in Bank, manual account choice\tBank\thttp://localhost:50156/bank/bank1-login.html\r\n"
+                + "4\tStand-in Bank, step ranges\tBank\thttp://localhost:50156/bank/bank1-login.html", com.GetBankIdListWide());
         }
 
         [Fact]
