@@ -91,6 +91,7 @@ namespace DorraLix
         private HoldingNavigationCommand _HoldingNavigation;
         private int _CurrentNavigationRangeIndex;
         private bool _ShowLblWait;
+        private bool _RunEnded; // the run handed its result over, or logged out after the account was chosen
 
         // Wait management.
         private string _LoadMsgId = string.Empty;
@@ -394,6 +395,7 @@ namespace DorraLix
             _SaveAs = saveAs;
             _Print = print;
             _NavigationStep = -1;
+            _ReturnCode = ReturnCode.Cancelled;
             _NavigationRanges = new ArrayList();
             _SkipSteps = new ArrayList();
 
@@ -414,6 +416,7 @@ namespace DorraLix
 
             _WebBrowser.DocumentCompleted += WebBrowser_DocumentCompleted;
             _Timer.Tick += Timer_Tick;
+            ((Form)_Form).FormClosing += Form_FormClosing;
             _WebBrowser.Navigate(_Service.getLoginUrlByBankId(_BankId));
         }
 
@@ -542,6 +545,15 @@ namespace DorraLix
             EndRunIfOver();
         }
 
+        /// <summary>
+        /// A form that the user closes before its run has ended cancels the run.
+        /// </summary>
+        private void Form_FormClosing(object sender, FormClosingEventArgs e)
+        {
+            if (!_RunEnded)
+                _ReturnCode = ReturnCode.Cancelled;
+        }
+
         private void Element_Click(object sender, HtmlElementEventArgs e)
         {
             OnSubmitElement_Click();
@@ -587,6 +599,7 @@ namespace DorraLix
                 return;
             _Timer.Stop();
             _NavigationStep = -1;
+            _RunEnded = true;
             if (_Form is FormWB)
             {
                 ((FormWB)_Form).bankPagesResult = BuildResultString(_BankPagesResultList);
@@ -609,6 +622,7 @@ namespace DorraLix
         /// </summary>
         internal void Logout()
         {
+            _RunEnded = true;
             _NavigationStep = GetLogoutRowIndex();
             if (_NavigationStep > -1)
                 NavigateBatchSteps();

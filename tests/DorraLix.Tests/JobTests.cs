@@ -101,6 +101,16 @@ namespace DorraLix.Tests
             Assert.Equal(ReturnCode.Success, Navigation._ReturnCode);
             Assert.Equal(11000.00m, form.balance);
             Assert.Equal(Bank1Rows, form.bankPagesResult);
+
+            // The next fetch, closed by the user on the login page, is cancelled.
+            FormWB closed = StartFetch(bankId, "12-345-222333", "ILS", "", false);
+            WhileDialogs(() => closed.ShowDialog(), delegate(Forms.Form open)
+            {
+                System.Windows.Forms.WebBrowser browser = Browser(open);
+                if (browser != null && browser.ReadyState == Forms.WebBrowserReadyState.Complete && browser.Url.ToString().EndsWith("-login.html"))
+                    open.Close();
+            });
+            Assert.Equal(ReturnCode.Cancelled, Navigation._ReturnCode);
         }
 
         [Fact]
