@@ -14,13 +14,9 @@ namespace DorraLix.Tests
     /// </summary>
     public class CoreTests
     {
-        private readonly string _folder;
-
         public CoreTests()
         {
-            _folder = Path.Combine(Path.GetTempPath(), "DorraLixTests", Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(_folder);
-            Environment.CurrentDirectory = _folder;
+            JobTests.NewWorkFolder();
         }
 
         [Fact]

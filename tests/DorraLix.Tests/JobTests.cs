@@ -16,9 +16,18 @@ namespace DorraLix.Tests
 
         public JobTests()
         {
-            _folder = Path.Combine(Path.GetTempPath(), "DorraLixTests", Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(_folder);
-            Environment.CurrentDirectory = _folder;
+            _folder = NewWorkFolder();
+        }
+
+        /// <summary>
+        /// Makes a new empty folder the working folder, where the logs and DorraLix.ini go.
+        /// </summary>
+        internal static string NewWorkFolder()
+        {
+            string folder = Path.Combine(Path.GetTempPath(), "DorraLixTests", Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(folder);
+            Environment.CurrentDirectory = folder;
+            return folder;
         }
 
         /// <summary>

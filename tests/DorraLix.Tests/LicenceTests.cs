@@ -59,31 +59,20 @@ namespace DorraLix.Tests
         public void RenewShowsATokenThatTheServiceThenKeeps()
         {
             BankPagesService service = new BankPagesService();
-            string oldDirectory = Environment.CurrentDirectory;
-            string directory = Path.Combine(Path.GetTempPath(), "DorraLix.LicenceTests." + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(directory);
-            Environment.CurrentDirectory = directory;
-            try
-            {
-                Guid key = Guid.NewGuid();
-                int token;
-                Assert.Equal(ServiceReturnCode.Cancelled, service.GetCustomerTokenByGuid(key.ToString(), out token));
+            JobTests.NewWorkFolder();
+            Guid key = Guid.NewGuid();
+            int token;
+            Assert.Equal(ServiceReturnCode.Cancelled, service.GetCustomerTokenByGuid(key.ToString(), out token));
 
-                using (FormActivation form = new FormActivation(5, 0, key, "", 1, new Logger(LoggingEventLevel.Information), service))
-                {
-                    form.Show();
-                    ((Forms.Button)form.Controls.Find("btnRenew", true)[0]).PerformClick();
-                    string shown = form.Controls.Find("txtToken", true)[0].Text;
-                    Assert.Matches("^[0-9]{3}-[0-9]{3}$", shown);
-
-                    Assert.Equal(ServiceReturnCode.Success, service.GetCustomerTokenByGuid(key.ToString(), out token));
-                    Assert.Equal(shown, token.ToString("###-###"));
-                }
-            }
-            finally
+            using (FormActivation form = new FormActivation(5, 0, key, "", 1, new Logger(LoggingEventLevel.Information), service))
             {
-                Environment.CurrentDirectory = oldDirectory;
-                Directory.Delete(directory, true);
+                form.Show();
+                ((Forms.Button)form.Controls.Find("btnRenew", true)[0]).PerformClick();
+                string shown = form.Controls.Find("txtToken", true)[0].Text;
+                Assert.Matches("^[0-9]{3}-[0-9]{3}$", shown);
+
+                Assert.Equal(ServiceReturnCode.Success, service.GetCustomerTokenByGuid(key.ToString(), out token));
+                Assert.Equal(shown, token.ToString("###-###"));
             }
         }
     }
