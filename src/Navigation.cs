@@ -546,12 +546,15 @@ namespace DorraLix
         }
 
         /// <summary>
-        /// A form that the user closes before its run has ended cancels the run.
+        /// A form that the user closes before its run has ended cancels the run and stops it.
         /// </summary>
         private void Form_FormClosing(object sender, FormClosingEventArgs e)
         {
             if (!_RunEnded)
+            {
                 _ReturnCode = ReturnCode.Cancelled;
+                _Timer.Stop();
+            }
         }
 
         private void Element_Click(object sender, HtmlElementEventArgs e)
@@ -569,18 +572,19 @@ namespace DorraLix
             }
             else
             {
-                // While a step waits, the next tick asks again. ExecuteNavigateBatchSteps lifts a
-                // hold, so a held run only shows the Continue button, whose click lifts it. The
-                // steps inside the current range run here; ExecuteNavigateBatchSteps moves a step
-                // past it on to the next range.
+                // While a step waits or the page still loads, the next tick asks again.
+                // ExecuteNavigateBatchSteps lifts a hold, so a held run only shows the Continue
+                // button, whose click lifts it. The steps inside the current range run here;
+                // ExecuteNavigateBatchSteps moves a step past it on to the next range.
                 bool canContinue = CanContinueAfterWaiting(ref _ShowLblWait);
+                bool loading = _WebBrowser.ReadyState != WebBrowserReadyState.Complete;
                 if (_HoldingNavigation == HoldingNavigationCommand.Hold
-                    || (canContinue && _CurrentNavigationRange != null && _WebBrowser.ReadyState == WebBrowserReadyState.Complete
+                    || (canContinue && _CurrentNavigationRange != null && !loading
                         && _NavigationStep >= _CurrentNavigationRange.From && _NavigationStep <= _CurrentNavigationRange.To))
                     NavigateBatchSteps();
                 else
                     ExecuteNavigateBatchSteps(canContinue);
-                if (!canContinue)
+                if (!canContinue || loading)
                     _Timer.Start();
                 if (_Form is FormWB)
                     ((FormWB)_Form).ShowLblWait(_ShowLblWait);

@@ -1,4 +1,5 @@
 // Stand-in for the BankPagesService SOAP web service (http://localhost:50156/BankPagesService.asmx) and for the bank web sites (/bank/).
+// Like a real bank site, the bank pages answer a few hundred milliseconds late, later than a tick of the form's timer.
 using System;
 using System.Collections.Generic;
 using System.Data;
@@ -22,6 +23,7 @@ namespace BankPagesServer
         private const string TokenFile = "tokens.txt";
         private const string LogFile = "server.log";
         private static readonly string BankFolder = Path.Combine("..", "bank");
+        private const int BankPageDelay = 300; // milliseconds; the form's timer ticks every 100
 
         private static DataSet _Data;
 
@@ -60,6 +62,7 @@ namespace BankPagesServer
             {
                 string name = Path.GetFileName(Uri.UnescapeDataString(path.Substring("/bank/".Length)));
                 string file = Path.Combine(BankFolder, name);
+                System.Threading.Thread.Sleep(BankPageDelay);
                 if (name.Length > 0 && File.Exists(file))
                     Send(context.Response, 200, "text/html; charset=utf-8", File.ReadAllBytes(file));
                 else

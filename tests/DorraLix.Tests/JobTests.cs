@@ -111,15 +111,26 @@ namespace DorraLix.Tests
             Assert.Equal(11000.00m, form.balance);
             Assert.Equal(Bank1Rows, form.bankPagesResult);
 
-            // The next fetch, closed by the user on the login page, is cancelled.
+            // The next fetch, closed by the user on the first transactions page, is cancelled and
+            // stays on that page.
             FormWB closed = StartFetch(bankId, "12-345-222333", "ILS", "", false);
+            System.Windows.Forms.WebBrowser closedBrowser = null;
             WhileDialogs(() => closed.ShowDialog(), delegate(Forms.Form open)
             {
-                System.Windows.Forms.WebBrowser browser = Browser(open);
-                if (browser != null && browser.ReadyState == Forms.WebBrowserReadyState.Complete && browser.Url.ToString().EndsWith("-login.html"))
-                    open.Close();
+                LogIn(open);
+                if (closedBrowser != null)
+                    return;
+                closedBrowser = Browser(open);
+                closedBrowser.DocumentCompleted += delegate
+                {
+                    if (closedBrowser.Url.ToString().Contains("bank1-transactions1.html"))
+                        open.Close();
+                };
             });
             Assert.Equal(ReturnCode.Cancelled, Navigation._ReturnCode);
+            for (DateTime end = DateTime.Now.AddSeconds(2); DateTime.Now < end; System.Threading.Thread.Sleep(20))
+                Forms.Application.DoEvents();
+            Assert.Contains("bank1-transactions1.html", closedBrowser.Url.ToString());
         }
 
         [Fact]
