@@ -47,14 +47,7 @@ namespace DorraLix.Tests
             }
             using (WebBrowser browser = new WebBrowser())
             {
-                bool loaded = false;
-                browser.DocumentCompleted += delegate { loaded = true; };
-                browser.DocumentText = html + "</table></body></html>";
-                for (DateTime limit = DateTime.Now.AddSeconds(10); !loaded && DateTime.Now < limit; Thread.Sleep(10))
-                {
-                    swf::System.Windows.Forms.Application.DoEvents();
-                }
-                Assert.True(loaded);
+                PageNavigation.Load(browser, html + "</table></body></html>");
                 return browser.Document.GetElementsByTagName("tr");
             }
         }
