@@ -76,9 +76,9 @@ namespace DorraLix
 			string[] filesMultiple = Directory.GetFiles(strDirectoryName, baseFileName + wildCard);
 			foreach (string strMultiple in filesMultiple)
 			{
-				// The digits start right after the first occurrence of the base name in the full
-				// path, so a directory that also contains the base name would shift this index.
-				int iFileNameNumber = strMultiple.IndexOf(baseFileName) + baseFileName.Length;
+				// The digits start right after the base name at the start of the file name; the
+				// directory part is skipped, since it may contain the base name too.
+				int iFileNameNumber = strMultiple.IndexOf(baseFileName, strMultiple.Length - Path.GetFileName(strMultiple).Length) + baseFileName.Length;
 				int iFileNameLength = strMultiple.LastIndexOf('.') - iFileNameNumber;
 				int iFileNumerator = -1;
 				// A non-numeric middle part fails to parse and leaves 0, so such a file counts as
@@ -445,9 +445,7 @@ namespace DorraLix
 					&& line.Substring(0, key.Length) == key)
 				{
 					isFound = true;
-					// Remove deletes the first equal line anywhere in the file, so an identical
-					// line in an earlier section is removed instead.
-					copyList.Remove(line);
+					copyList.RemoveAt(iStartSectionLine + i);
 					break;
 				}
 			}
@@ -534,8 +532,10 @@ namespace DorraLix
 		{
 			try
 			{
-				RegistryKey rkKey = pBaseKey.CreateSubKey(pSubKey);
-				rkKey.DeleteValue(pKeyName);
+				using (RegistryKey rkKey = pBaseKey.CreateSubKey(pSubKey))
+				{
+					rkKey.DeleteValue(pKeyName);
+				}
 			}
 			catch (ArgumentException e)
 			{
@@ -677,6 +677,11 @@ namespace DorraLix
                     }
                 }
             }
+            // A single Latin character at the very start is still waiting to be written.
+            if (latinStart > -1)
+            {
+                sbStringToReturn.Append(charArray[latinStart]);
+            }
 
             return sbStringToReturn.ToString();
         }
@@ -797,12 +802,13 @@ namespace DorraLix
 					throw new Exception("Array of reversal positions is not closed");
 				}
 
-				// Adds a leading range for characters before the first override. With index 1
-				// nothing is added, so a single leading character is not covered by any range.
+				// Adds a leading range for characters before the first override, in front, so that
+				// the last range is still the last override. With index 1 the input starts with
+				// the override and nothing is added.
 				if (firstNotRTLIndex > 1)
                 {
 					//Assume at least 1 non reversed character at the beginning of the string.
-					subStrPositions.Add(new Range(0,firstNotRTLIndex-1));
+					subStrPositions.Insert(0, new Range(0,firstNotRTLIndex-1));
 					pMessage = pMessage + "subStringPositions was set to begin with 0. ";
 				}
 

@@ -65,6 +65,23 @@ namespace DorraLix.Tests
             Assert.Equal(ReturnCode.KeyNotFound, FileManager.DeleteKey("DorraLix.ini", "[Settings]", "ExtraTime"));
             FileManager.GetValueByKey("DorraLix.ini", "[Other]", "Key", out value);
             Assert.Equal("1", value);
+
+            // The same line in an earlier section stays.
+            File.WriteAllLines("DorraLix.ini", new[] { "[Other]", "ExtraTime=5", "[Settings]", "ExtraTime=5" });
+            Assert.Equal(ReturnCode.Success, FileManager.DeleteKey("DorraLix.ini", "[Settings]", "ExtraTime"));
+            Assert.Equal(new[] { "[Other]", "ExtraTime=5", "[Settings]" }, File.ReadAllLines("DorraLix.ini"));
+        }
+
+        [Fact]
+        public void SavedTextFilesAreNumberedOnFromTheHighestEvenInAFolderNamedLikeThem()
+        {
+            Environment.CurrentDirectory = Directory.CreateDirectory("temp-folder").FullName;
+            Logger logger = new Logger(LoggingEventLevel.Information);
+
+            Assert.Equal("temp-00.txt", logger.SaveToTextFile("a", false));
+            Assert.Equal("temp-01.txt", logger.SaveToTextFile("b", false));
+            Assert.Equal("temp-02.txt", logger.SaveToTextFile("c", false));
+            Assert.Equal("a", File.ReadAllText("temp-00.txt"));
         }
 
         [Fact]
