@@ -646,6 +646,10 @@ namespace DorraLix
 
         private void SetBalance(Logger logger)
         {
+            if (_positions[BALANCECELL] == null)
+            {
+                return;
+            }
             try
             {
                 // An empty balance cell leaves any earlier value of _balance unchanged.
@@ -750,9 +754,9 @@ namespace DorraLix
         public void SetValue(object pValue, int pPosition, Logger pLogger, bool pIsCreditCard)
         {
             _cells.SetValue(pValue, pPosition);
-            // The switch tests the stored cell position of slot pPosition against the field
-            // constants, so it only matches when that slot's position equals one of 0 to 5.
-            switch (_positions[pPosition].CellPosition)
+            // pPosition is a cell position; the field to set again is the first slot that reads
+            // that cell.
+            switch (Array.FindIndex(_positions, p => p != null && p.CellPosition == pPosition))
             {
                 case (int)DATECELL1:
                     SetValueDate(pLogger, _positions[DATECELL].EmptyCellActionType);

@@ -174,6 +174,42 @@ namespace DorraLix.Tests
         }
 
         [Fact]
+        public void DescriptionOverridesAreReversedBetweenTheTextAroundThem()
+        {
+            RowData row = Row(LoadRows("15/03/2024|100||123|ab\u202D5 שקל\u202Ccd|1000")[0], Positions(6));
+
+            Assert.Equal("abלקש 5cd", row.Description);
+        }
+
+        [Fact]
+        public void SetValueSetsAgainTheFieldThatReadsTheCell()
+        {
+            // The debit is in cell 0, the credit in cell 1 and the date in cell 2.
+            ArrayList positions = Positions(6, t =>
+            {
+                t.Rows[0]["Cell_position"] = 2;
+                t.Rows[1]["Cell_position"] = 0;
+                t.Rows[2]["Cell_position"] = 1;
+            });
+            RowData row = Row(LoadRows("100||15/03/2024|123|Shop|1000")[0], positions);
+
+            row.SetValue("2024-03-16", row.GetCellPosition(RowData.DATECELL), _logger, false);
+
+            Assert.Equal(new DateTime(2024, 3, 16), row.ValueDate);
+            Assert.Equal(100m, row.Debit);
+        }
+
+        [Fact]
+        public void ACardLayoutWithoutABalanceCellReadsNoBalance()
+        {
+            RowData row = new RowData(LoadRows("2024-03-15|120.50||Shop|x")[0], CardPositions(), _logger, "row", RowActionType.GetTransAndBalance, true);
+
+            Assert.False(row.ErrorGettingPages);
+            Assert.Null(row.Balance);
+            Assert.Equal(-120.50m, row.Debit);
+        }
+
+        [Fact]
         public void SetDiscountAddsToDebitAndDescription()
         {
             RowData row = Row(LoadRows("15/03/2024|100||123|Shop|1000")[0], Positions(6));
