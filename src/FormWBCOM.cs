@@ -65,10 +65,11 @@ namespace DorraLix
         public string GetAccountNumber([System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.SysInt)] int pBankId, [System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.BStr)] string pCurrencyCode)
         {
             FormWB form = null;
+            FormGetAccount dlgAccount = null;
 
             try
             {
-                FormGetAccount dlgAccount = new FormGetAccount(pBankId, pCurrencyCode);
+                dlgAccount = new FormGetAccount(pBankId, pCurrencyCode);
 
                 // Returns "0;" without showing the dialog when initialisation failed.
                 if (((FormsInterface)dlgAccount).Initialized == false)
@@ -89,6 +90,13 @@ namespace DorraLix
             catch (Exception e)
             {
                 return TryLog("GetAccountNumber", ref form, "שגיאה במודול שליפת דפי בנק, חלון העתקת מספר חשבון:\n", e);
+            }
+            finally
+            {
+                if (dlgAccount != null)
+                    dlgAccount.Dispose();
+                if (form != null)
+                    form.Dispose();
             }
         }
 
@@ -123,8 +131,8 @@ namespace DorraLix
                 string bankPages = "";
                 decimal balance = 0;
 
-                // bankPages and balance are passed by ref, but the returned string reads from form
-                // fields instead.
+                // bankPages and balance are passed by ref; the result is read from the form's
+                // fields after it closes.
                 form = new FormWB(pComCall, pBankId, pStartDate, pEndDate, pAccountNumber, pEnableChooseAccount, pCurrencyCode,
                                     ref bankPages, ref balance, pCCIdentification, pSaveAs, pPrint);
 
@@ -134,8 +142,7 @@ namespace DorraLix
 
                 form.ShowDialog();
 
-                // Skipped after an error, but the return below still reads form.balance and
-                // form.bankPagesResult directly.
+                // Skipped after an error, so the result then has no pages and a zero balance.
                 if (!Navigation.ErrorGettingPages)
                 {
                     bankPages = form.bankPagesResult;
@@ -149,8 +156,8 @@ namespace DorraLix
                 // Result format "code;balance;pages". The code is the integer of
                 // Navigation._ReturnCode.
                 return ((int)Navigation._ReturnCode).ToString() + ";"
-                    + Math.Round(form.balance, 2).ToString() + ";"
-                    + form.bankPagesResult;
+                    + balance.ToString() + ";"
+                    + bankPages;
             }
             catch (ObjectDisposedException e)
             {
@@ -173,6 +180,11 @@ namespace DorraLix
                 if (e.Message == "CTORFailure")
                     return (-1).ToString();
                 return TryLog("GetBankPages", ref form, "שגיאה במודול שליפת דפי הבנק:\n", e);
+            }
+            finally
+            {
+                if (form != null)
+                    form.Dispose();
             }
         }
 
