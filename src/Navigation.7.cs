@@ -101,14 +101,11 @@ namespace DorraLix
                             case "InnerText Contains":
                                 matchedAttribute = child.InnerText.Contains(attributes[i + 1].Substring(1, attributes[i + 1].Length - 2));
                                 break;
-                            // The regex branch above sets compareType to "Match", not "Contains",
-                            // so no case here handles a regex value for childClassName and the
-                            // previous result is kept.
-                            case "Contains":
-                                matchedAttribute = System.Text.RegularExpressions.Regex.IsMatch(child.GetAttribute(attributes[i]).ToLower(), attributes[i + 1].ToLower());
+                            case "Match":
+                                matchedAttribute = System.Text.RegularExpressions.Regex.IsMatch(child.GetAttribute("className").ToLower(), attributes[i + 1].ToLower());
                                 break;
                             case "Equals":
-                                matchedAttribute = child.GetAttribute(attributes[i]).ToLower().Equals(attributes[i + 1].ToLower());
+                                matchedAttribute = child.GetAttribute("className").ToLower().Equals(attributes[i + 1].ToLower());
                                 break;
                         }
                         if (matchedAttribute)
@@ -165,10 +162,9 @@ namespace DorraLix
                     {
                         compareType = "OuterHtml Contains";
                         // The last fallback passes when the attribute name appears in the
-                        // lower-cased outer HTML before the first occurrence of the value. The
-                        // name itself is not lower-cased, so names written in mixed case never
-                        // pass here.
-                        matchedAttribute = elem.OuterHtml.ToLower().Contains(attributes[i]) && elem.OuterHtml.ToLower().IndexOf(attributes[i]) < elem.OuterHtml.ToLower().IndexOf(attributes[i + 1]);
+                        // lower-cased outer HTML before the first occurrence of the value, both
+                        // lower-cased too.
+                        matchedAttribute = elem.OuterHtml.ToLower().Contains(attributes[i].ToLower()) && elem.OuterHtml.ToLower().IndexOf(attributes[i].ToLower()) < elem.OuterHtml.ToLower().IndexOf(attributes[i + 1].ToLower());
                     }
                 }
                 if (!matchedAttribute)
@@ -210,7 +206,8 @@ namespace DorraLix
                         }
                     }
                 }
-                if (sibCount == -1)
+                // Fewer matches than the index requires: the n-th match does not exist.
+                if (sibCount < elemIndex)
                 {
                     return false;
                 }
@@ -271,7 +268,7 @@ namespace DorraLix
                     else
                     {
                         compareType = "Contains";
-                        matchedAttribute = elem.outerHTML.ToLower().Contains(attributes[i]) && elem.outerHTML.ToLower().IndexOf(attributes[i]) < elem.outerHTML.ToLower().IndexOf(attributes[i + 1]);
+                        matchedAttribute = elem.outerHTML.ToLower().Contains(attributes[i].ToLower()) && elem.outerHTML.ToLower().IndexOf(attributes[i].ToLower()) < elem.outerHTML.ToLower().IndexOf(attributes[i + 1].ToLower());
                     }
                 }
                 if (!matchedAttribute)
