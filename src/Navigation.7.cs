@@ -557,9 +557,12 @@ namespace DorraLix
             int j = 0;
             foreach (string tag in tagNames)
             {
-                // If a step finds nothing, elem becomes null and the next step throws on the null
-                // parent.
+                // A step that finds nothing ends the path with null; the caller sets the error.
                 elem = GetElementByParentAndIndex(elem, (string)tag, (int)indexes[j]);
+                if (elem == null)
+                {
+                    break;
+                }
                 ++j;
             }
             return elem;
@@ -724,6 +727,10 @@ namespace DorraLix
             foreach (string tag in tagNames)
             {
                 elem = GetElementByParentAndIndex(elem, (string)tag, (int)indexes[j]);
+                if (elem == null)
+                {
+                    break;
+                }
                 ++j;
             }
             return elem;
