@@ -59,12 +59,12 @@ namespace DorraLix
                         StopProcess(0);
                         return false;
                     }
-                    // The navigation table is fetched at most once per run. gotNavigation is
-                    // passed by ref, so after the first fetch the caller and later records see it
-                    // as true and skip this import block.
-                    if (!gotNavigation && row["Navigation_Specified"].Equals(true) && _CellNavigationTable == null)
+                    // The navigation table is fetched at most once per run; each record with
+                    // Navigation_Specified takes its own rows from it. gotNavigation is passed by
+                    // ref, so the caller sees whether any record asked for navigation.
+                    if (row["Navigation_Specified"].Equals(true))
                     {
-                        if (GetCellNavigationTable() == ReturnCode.Failure)
+                        if (_CellNavigationTable == null && GetCellNavigationTable() == ReturnCode.Failure)
                             return false;
                         // Only rows of the current record are copied. The early break assumes
                         // _CellNavigationTable is ordered by Table_Data_id.
