@@ -165,8 +165,8 @@ namespace DorraLix
                                     { 
                                         Table = (HTMLTable)tableElem.DomElement;
                                         // Only the first row is classified, then the loop breaks.
-                                        // i counts from 1 while rows.item is zero-based, so on the
-                                        // first pass i is 1 and item(1) is read.
+                                        // i counts from 1 while rows.item is zero-based, so the
+                                        // classified row is item(i - 1).
                                         foreach (HTMLTableRowClass tableRow in ((DispHTMLTable)Table).rows)
                                         {
                                             myElemAttribute = null;
@@ -186,7 +186,7 @@ namespace DorraLix
                                                     return false;
                                                 }
                                             }
-                                            tblRow = (HTMLTableRow)((DispHTMLTable)Table).rows.item(i, Type.Missing);
+                                            tblRow = (HTMLTableRow)((DispHTMLTable)Table).rows.item(i - 1, Type.Missing);
                                             break;
                                         }
                                         if (tblRow == null)
