@@ -1034,12 +1034,12 @@ namespace DorraLix
                             if (AdvanceToNextAction(ref NextStep, ActionType, CondForNextAction, true, CustomLogAction) == false)
                                 return false;
                             break;
-                        // Unknown action types only log a warning; NextStep keeps the raw
-                        // next_action from the row, so the loop goes on without advancing the step
-                        // index.
+                        // Unknown action types only log a warning and are advanced through like
+                        // a skipped step, with a "not found" result.
                         default:
                             _Logger.Log("Navigation.NavigateBatchSteps", LoggingEventLevel.Warning,
                                 "Unsupported ActionType! (" + ((int)ActionType).ToString() + ")");
+                            AdvanceToNextAction(ref NextStep, ActionType, CondForNextAction, false, CustomLogAction);
                             break;
                     }
                 }
