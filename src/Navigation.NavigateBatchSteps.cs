@@ -573,7 +573,8 @@ namespace DorraLix
                         case ActionType.GetParentElementByContainer:
                             HtmlElement htmlContainerElem = GetElementById(Element, false);
                             // A missing container restarts the step only when no condition is set;
-                            // with a condition the code goes on to the index lookup below.
+                            // with a condition a missing container gives no element and the
+                            // condition picks the branch.
                             if (CondForNextAction == ConditionForNextAction.NULL && htmlContainerElem == null)
                             {
                                 _Logger.Log("Navigation.NavigateBatchSteps", LoggingEventLevel.Error,
@@ -598,7 +599,7 @@ namespace DorraLix
                             }
                             // The index defaults to -1 when the action gives no index entry; the
                             // lookup then uses that value directly.
-                            _PrevStepElem = htmlContainerElem.GetElementsByTagName(tagName)[index];
+                            _PrevStepElem = htmlContainerElem == null ? null : htmlContainerElem.GetElementsByTagName(tagName)[index];
 
                             if (CondForNextAction == ConditionForNextAction.NULL && _PrevStepElem == null)
                             {
