@@ -508,7 +508,7 @@ namespace DorraLix
                             return;
                         do
                         {
-                            if (_CurrentNavigationRangeIndex < 0 || _CurrentNavigationRangeIndex + delta > _NavigationRanges.Count - 1)
+                            if (_CurrentNavigationRangeIndex + delta < 0 || _CurrentNavigationRangeIndex + delta > _NavigationRanges.Count - 1)
                             {
                                 _CurrentNavigationRange = null;
                                 return;
