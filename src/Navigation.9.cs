@@ -208,7 +208,7 @@ namespace DorraLix
                             // extra time, an exact URL five times; matching is case-insensitive
                             // only for the regex form.
                             extraTime = new TimeSpan(_LoadMsgTimeout.Ticks * 10);
-                            isTargetUrl = Regex.IsMatch(_WebBrowser.Url.ToString().ToLower(), _LoadMsgId.ToLower());
+                            isTargetUrl = Regex.IsMatch(_WebBrowser.Url.ToString(), _LoadMsgId, RegexOptions.IgnoreCase);
                         }
                         else
                         {
