@@ -239,7 +239,8 @@ namespace DorraLix
                             i2 = action.IndexOf(",") - i1;
                             if (uint.TryParse(action.Substring(i1, i2), out navRange2))
                             {
-                                _NavigationRanges.Add(new Range((uint)0, navRange1 - 1));
+                                if (navRange1 > 0)
+                                    _NavigationRanges.Add(new Range((uint)0, navRange1 - 1));
                                 _NavigationRanges.Add(new Range((uint)navRange1, navRange2));
                                 if (_NavigationRanges.Count > 0)
                                 {
