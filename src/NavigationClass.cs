@@ -165,8 +165,9 @@ namespace DorraLix
                                     { 
                                         Table = (HTMLTable)tableElem.DomElement;
                                         // Only the first row is classified, then the loop breaks.
-                                        // i counts from 1 while rows.item is zero-based, so the
-                                        // classified row is item(i - 1).
+                                        // i counts from 1 while rows.item is zero-based, so
+                                        // item(i) is the row after the classified one, which is
+                                        // taken as a header; a table of one row gives that row.
                                         foreach (HTMLTableRowClass tableRow in ((DispHTMLTable)Table).rows)
                                         {
                                             myElemAttribute = null;
@@ -186,7 +187,7 @@ namespace DorraLix
                                                     return false;
                                                 }
                                             }
-                                            tblRow = (HTMLTableRow)((DispHTMLTable)Table).rows.item(i - 1, Type.Missing);
+                                            tblRow = (HTMLTableRow)(((DispHTMLTable)Table).rows.item(i, Type.Missing) ?? ((DispHTMLTable)Table).rows.item(i - 1, Type.Missing));
                                             break;
                                         }
                                         if (tblRow == null)

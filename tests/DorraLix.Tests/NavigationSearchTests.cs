@@ -55,10 +55,11 @@ namespace DorraLix.Tests
         }
 
         /// <summary>
-        /// Bank 2 has cell navigation for cell 3 and finds cell 4 by its class "merchant".
+        /// Bank 2 has cell navigation for cell 3 and finds cell 4 by its class "merchant", here in a
+        /// table of one row.
         /// </summary>
         [Fact]
-        public void CellPositionsTakeEachCellsNavigationAndTheFirstRowsClasses()
+        public void CellPositionsTakeEachCellsNavigationAndTheClassesOfAOneRowTable()
         {
             using (PageNavigation page = new PageNavigation(Page))
             {
