@@ -465,26 +465,25 @@ namespace DorraLix
             bool found = false;
             try
             {
-                // action has the form attr=...(...,true,false). The attribute is the text before
-                // the first '='.
+                // action has the form attr=If(child.name.value=accountNumber,true,false). The
+                // attribute is the text before the first '='; the condition before the first ','
+                // holds the path to a child of each element and, after its '=', the value.
                 string toAttribute = action.Substring(0, action.IndexOf('='));
                 string value = action.Substring(action.IndexOf('(') + 1);
-                // Both branch values are cut with Substring ranges that start at a comma, so they
-                // keep that leading comma.
-                string trueValue = value.Substring(value.IndexOf(','), value.LastIndexOf(',') - value.IndexOf(',') - 1);
-                string falseValue = value.Substring(value.LastIndexOf(','), value.IndexOf(')') - value.LastIndexOf(',') - 1);
-                value = value.Substring(value.IndexOf('='));
-                ArrayList elements = GetElementByAttributes(_PrevStepElem.Children, pathParts, ref found, true, ElementAssociation.PrevStepElemAny);
+                string trueValue = value.Substring(value.IndexOf(',') + 1, value.LastIndexOf(',') - value.IndexOf(',') - 1);
+                string falseValue = value.Substring(value.LastIndexOf(',') + 1, value.IndexOf(')') - value.LastIndexOf(',') - 1);
+                value = value.Substring(value.IndexOf('=') + 1, value.IndexOf(',') - value.IndexOf('=') - 1);
+                ArrayList elements = GetElementByAttributes(_PrevStepElem.Children, pathParts, ref found, false, ElementAssociation.PrevStepElemAny);
                 found = false;
-                string[] formParts = value.Split(new char[] { '.', '"' }, StringSplitOptions.RemoveEmptyEntries);
+                string[] formParts = action.Substring(action.IndexOf('(') + 1, action.IndexOf('=', action.IndexOf('(')) - action.IndexOf('(') - 1).Split(new char[] { '.', '"' }, StringSplitOptions.RemoveEmptyEntries);
                 string[] pathPartsPerElement = new string[] { };
                 int i = 0;
                 bool valid = false;
-                // pathPartsPerElement is empty, so CopyTo into it throws and the catch returns
-                // false.
+                // The name/value pairs after "child" find the child that holds the account.
                 if (formParts[0].StartsWith("child"))
                 {
-                    formParts.CopyTo(pathPartsPerElement, 1);
+                    pathPartsPerElement = new string[formParts.Length - 1];
+                    Array.Copy(formParts, 1, pathPartsPerElement, 0, pathPartsPerElement.Length);
                 }
                 HtmlElement setElement = null;
                 ArrayList elementsPerSet = new ArrayList();

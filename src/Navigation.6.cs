@@ -643,9 +643,9 @@ namespace DorraLix
                     throw;
                 }
             }
-            // found is always reset to false at the end, even after matches were collected with
-            // singleResult false. Callers then have to rely on the list count.
-            found = false;
+            // A single result was returned early; several results are found when any was
+            // collected, so a recursive call hands its matches up.
+            found = elems.Count > 0;
             return elems;
         }
         
@@ -901,9 +901,9 @@ namespace DorraLix
                     throw;
                 }
             }
-            // As in GetElementByContainer, found is false on return unless a single result was
-            // returned early.
-            found = false;
+            // A single result was returned early; several results are found when any was
+            // collected, so a recursive call hands its matches up.
+            found = elems.Count > 0;
             return elems;
         }
 

@@ -1,0 +1,34 @@
+extern alias swf;
+
+using System;
+using System.Windows.Forms;
+using Xunit;
+
+namespace DorraLix.Tests
+{
+    /// <summary>
+    /// Navigation's steps that read an action and change the page shown in the browser stand-in.
+    /// </summary>
+    public class NavigationActionTests
+    {
+        public NavigationActionTests()
+        {
+            JobTests.NewWorkFolder();
+        }
+
+        [Fact]
+        public void SetElementAttributesByIfAccountGivesTheAccountsRowTheTrueValueAndTheOthersTheFalseValue()
+        {
+            using (PageNavigation page = new PageNavigation("<html><body><table id=\"t\"><tr class=\"acc\"><td class=\"no\">111</td></tr>"
+                + "<tr class=\"acc\"><td class=\"no\">222</td></tr></table></body></html>"))
+            {
+                page.Set("_PrevStepElem", page.Document.GetElementById("t"));
+                page.Set("_AccountNumber", "222");
+                Assert.Equal(true, page.Call("SetElementAttributesByIfAccount", "className=acc", "title=If(child.className.no=accountNumber,yes,no)"));
+                HtmlElementCollection rows = page.Document.GetElementsByTagName("tr");
+                Assert.Equal("no", rows[0].GetAttribute("title"));
+                Assert.Equal("yes", rows[1].GetAttribute("title"));
+            }
+        }
+    }
+}
