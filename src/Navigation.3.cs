@@ -254,14 +254,12 @@ namespace DorraLix
 					}
 					else
 					{
-						// Assumes "return=" is at index 0, so the 7 characters of "return=" are
-						// skipped. The return spec runs up to "param="; if "param=" is absent,
-						// IndexOf gives -1, and Substring throws here, outside any try.
-						returnVariable = action.Substring(0, action.IndexOf("param=") - 7).Trim();
-						// The action still begins with the return spec after this. Split on
-						// "param=" with RemoveEmptyEntries therefore yields the return spec as
-						// parameters[0], unless the return spec is empty.
-						action = action.Substring(7).Trim();
+						// "return=" is at index 0, so its 7 characters are skipped. The return
+						// spec runs up to "param="; if "param=" is absent, IndexOf gives -1, and
+						// Substring throws here, outside any try.
+						returnVariable = action.Substring(7, action.IndexOf("param=") - 7).Trim();
+						// The parameters start at the first "param=".
+						action = action.Substring(action.IndexOf("param=")).Trim();
 					}
 				}
 				if (actionType == ActionType.InvokeScriptWithDynamicParameters)

@@ -1,6 +1,7 @@
 extern alias swf;
 
 using System;
+using System.IO;
 using System.Windows.Forms;
 using Xunit;
 
@@ -28,6 +29,18 @@ namespace DorraLix.Tests
                 HtmlElementCollection rows = page.Document.GetElementsByTagName("tr");
                 Assert.Equal("no", rows[0].GetAttribute("title"));
                 Assert.Equal("yes", rows[1].GetAttribute("title"));
+            }
+        }
+
+        [Fact]
+        public void InvokeScriptWithDynamicParametersSubstitutesTheParametersAfterAReturnSpec()
+        {
+            using (PageNavigation page = new PageNavigation("<html><body><input id=\"d\" value=\"09/12/2009\"></body></html>"))
+            {
+                object[] args = { 5, ActionType.InvokeScriptWithDynamicParameters, "show(@date@)",
+                    "return=true param=GetElementById(\"d\",true,true).GetAttribute(\"value\")", ConditionForNextAction.NULL, CustomLogActionType.NULL };
+                Assert.Equal(true, page.Call("InvokeScriptWithDynamicParameters", args));
+                Assert.Contains("show(new Date(2009, 11, 9)) evaluated.", File.ReadAllText("tempLog.txt"));
             }
         }
     }
