@@ -26,17 +26,17 @@ namespace DorraLix
             string[] actions;
             if (!string.IsNullOrEmpty(action) && action.Contains("(\"") && action.Contains("\")"))
             {
-                // Extracts the text between the last '(' plus two and the last ')' minus two, so
-                // an action such as click("dd.MM.yy") gives the format dd.MM.yy. The action must
-                // contain both (" and ") or the length turns negative and Substring throws.
-                dateFormat = action.Substring(action.LastIndexOf('(') + 2, action.LastIndexOf(')') - 2 - (action.LastIndexOf('(') + 2));
+                // Extracts the text between the last (" and the last "), so an action such as
+                // click("dd.MM.yy") gives the format dd.MM.yy. The action must contain both ("
+                // and ") or the length turns negative and Substring throws.
+                dateFormat = action.Substring(action.LastIndexOf('(') + 2, action.LastIndexOf(')') - 1 - (action.LastIndexOf('(') + 2));
                 // Covers everything from the start of the action through the format and its
                 // closing ") ". For action format("dd/MM/yy")|click this length is the index of
                 // dd/MM/yy plus its 8 characters plus 2, so the later Remove leaves only the
                 // verbs.
                 lengthActionRemove = action.IndexOf(dateFormat, startActionRemove) + dateFormat.Length + 2 - startActionRemove;
             }
-            else if (dateFieldValue == null)
+            else if (string.IsNullOrEmpty(dateFieldValue))
             {
                 dateFormat = "dd/MM/yyyy";
             }
@@ -66,7 +66,7 @@ namespace DorraLix
                         break;
                     // Every other length takes one-character separators at positions 2 and 5. A
                     // value shorter than 6 characters that is not length 5 makes Substring throw
-                    // here. An empty field value is such a case.
+                    // here.
                     default: //case 6, 9, 10, default
                         dateFormat = "dd" + dateFieldValue.Substring(2, 1) + "MM" + dateFieldValue.Substring(5, 1) + "yyyy";
                         break;

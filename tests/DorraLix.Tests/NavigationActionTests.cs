@@ -43,5 +43,18 @@ namespace DorraLix.Tests
                 Assert.Contains("show(new Date(2009, 11, 9)) evaluated.", File.ReadAllText("tempLog.txt"));
             }
         }
+
+        [Theory]
+        [InlineData("(\"yyyy-MM-dd\")", "2020-01-01", "2024-03-05")]
+        [InlineData(null, "", "05/03/2024")]
+        public void SetDateFieldValueWritesTheDateInTheActionsFormatOrTheDefaultOne(string action, string fieldValue, string expected)
+        {
+            using (PageNavigation page = new PageNavigation("<html><body><input id=\"d\" value=\"" + fieldValue + "\"></body></html>"))
+            {
+                HtmlElement field = page.Document.GetElementById("d");
+                Assert.Equal(true, page.Call("SetDateFieldValue", new DateTime(2024, 3, 4), 1, action, field, null, true));
+                Assert.Equal(expected, field.GetAttribute("value"));
+            }
+        }
     }
 }
