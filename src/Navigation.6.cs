@@ -522,9 +522,7 @@ namespace DorraLix
                         {
                             _Logger.Log("Navigation.GetElementById", LoggingEventLevel.Error, "Cannot find element " + id + ". " + x.Message);
                         }
-                        // One inaccessible frame ends the whole search with null, and the All
-                        // fallback is not tried.
-                        return null;
+                        continue;
                     }
                     catch (Exception x)
                     {

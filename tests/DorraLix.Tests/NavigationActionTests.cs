@@ -56,5 +56,14 @@ namespace DorraLix.Tests
                 Assert.Equal(expected, field.GetAttribute("value"));
             }
         }
+
+        [Fact]
+        public void GetElementByIdLooksPastACrossDomainFrame()
+        {
+            using (PageNavigation page = new PageNavigation("<html><body><iframe src=\"http://127.0.0.1:1/\"></iframe><input id=\"d\"></body></html>"))
+            {
+                Assert.Equal(page.Document.GetElementById("d"), page.Call("GetElementById", "d", false, true));
+            }
+        }
     }
 }
