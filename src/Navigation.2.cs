@@ -669,9 +669,9 @@ namespace DorraLix
                     _Logger.Log("Navigation.SelectElementByDate", LoggingEventLevel.Error, "expecting action to start with an attribute definition in \"x=y\" syntax");
                     return false;
                 }
-                // The part before the first SEPARATOR must be a single attr="value" pair. It is
-                // what marks the chosen option.
-                pathParts = action.Substring(0, action.IndexOf(SEPARATOR)).Split(new char[1] { '=' });
+                // The part before the first SEPARATOR must be a single attr="value" pair, read
+                // without its quotes. It is what marks the chosen option.
+                pathParts = action.Substring(0, action.IndexOf(SEPARATOR)).Split(new char[] { '=', '"', ' ' }, StringSplitOptions.RemoveEmptyEntries);
                 if (pathParts.Length != 2)
                 {
                     _Logger.Log("Navigation.SelectElementByDate", LoggingEventLevel.Error, "expecting action to start with an attribute definition in \"x=y\" syntax");
@@ -732,10 +732,10 @@ namespace DorraLix
                                 if (matchedPattern.Success)
                                 {
                                     otherDateObj = DateTime.ParseExact(matchedPattern.Value, initialDateFormat, CultureInfo.CreateSpecificCulture(_culture).DateTimeFormat);
-                                    // The option's day is placed in the assignment date's year and
-                                    // month. diff is then the gap between the option date and the
-                                    // wanted date.
-                                    dateObj = new DateTime(pDateForAssignmt.Year, pDateForAssignmt.Month, otherDateObj.Day);
+                                    // The option's day, or the month's last day if shorter, is
+                                    // placed in the assignment date's year and month. diff is then
+                                    // the gap between the option date and the wanted date.
+                                    dateObj = new DateTime(pDateForAssignmt.Year, pDateForAssignmt.Month, Math.Min(otherDateObj.Day, DateTime.DaysInMonth(pDateForAssignmt.Year, pDateForAssignmt.Month)));
                                     diff = otherDateObj - dateObj;
                                     if (diff.Days == 0)
                                     {

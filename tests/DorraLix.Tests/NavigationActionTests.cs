@@ -65,5 +65,18 @@ namespace DorraLix.Tests
                 Assert.Equal(page.Document.GetElementById("d"), page.Call("GetElementById", "d", false, true));
             }
         }
+
+        [Fact]
+        public void SelectElementByDateTakesTheOptionAMonthOnWhenTheInitialOptionsDayIsPastTheMonthsEnd()
+        {
+            using (PageNavigation page = new PageNavigation("<html><body><select id=\"s\"><option>31/03/24</option><option>30</option>"
+                + "<option>60</option></select></body></html>"))
+            {
+                HtmlElement select = page.Document.GetElementById("s");
+                string action = "value=\"S\" " + Navigation.SEPARATOR + "Init[0](\"dd/MM/yy\") " + Navigation.SEPARATOR + "Others={\"30\",\"60\"}";
+                Assert.Equal(true, page.Call("SelectElementByDate", action, select, new DateTime(2024, 2, 15)));
+                Assert.Equal("S", select.Children[1].GetAttribute("value"));
+            }
+        }
     }
 }
