@@ -615,7 +615,7 @@ namespace DorraLix
                     // The text inside (" ") is a date format applied to the start date, for
                     // example "MMMM yyyy".
                     targetDateJS = DateTime.Now.AddDays(_DaysForStartDate).ToString(targetDateJS);
-                    targetElem = GetElementById(action.Substring(0, action.IndexOf(SEPARATOR)), true, true);
+                    targetElem = GetElementById(action.Substring(0, action.IndexOf(SEPARATOR)).Trim(), true, true);
                     if (targetElem != null)
                     {
                         targetSetNum = 0;
@@ -629,12 +629,14 @@ namespace DorraLix
                                     // other child tags do not count.
                                     pElem.SetAttribute("Value", targetSetNum.ToString());
                                     Logger.Log("Navigation.SetElementValueByStartDateList", LoggingEventLevel.Information, "Set value " + targetSetNum.ToString() + " as index of LI where found " + targetDateJS);
-                                    break;
+                                    return true;
                                 }
                                 targetSetNum += 1;
                             }
                         }
                     }
+                    // No list, or no LI with the start date: nothing was set.
+                    return false;
                 }
             }
             catch (Exception ex)

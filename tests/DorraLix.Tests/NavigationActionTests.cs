@@ -78,5 +78,20 @@ namespace DorraLix.Tests
                 Assert.Equal("S", select.Children[1].GetAttribute("value"));
             }
         }
+
+        [Theory]
+        [InlineData("list", "1 January 2000", false)]
+        [InlineData("none", "", false)]
+        [InlineData("list", null, true)]
+        public void SetElementValueByStartDateListFailsWhenNoListItemHasTheStartDate(string listId, string item, bool expected)
+        {
+            item = item ?? DateTime.Now.ToString("MMMM yyyy");
+            using (PageNavigation page = new PageNavigation("<html><body><ul id=\"list\"><li>x</li><li>" + item + "</li></ul><input id=\"d\"></body></html>"))
+            {
+                HtmlElement field = page.Document.GetElementById("d");
+                Assert.Equal(expected, page.Call("SetElementValueByStartDateList", listId + " " + Navigation.SEPARATOR + "(\"MMMM yyyy\")", field, DateTime.Now));
+                Assert.Equal(expected ? "1" : "", field.GetAttribute("value"));
+            }
+        }
     }
 }
