@@ -404,6 +404,17 @@ namespace DorraLix
                     }
                 }
             }
+            else
+            {
+                // The chosen collection: parent descendants, or document elements by tag name
+                foreach (HtmlElement i in documentElements)
+                {
+                    if (i != null && !string.IsNullOrEmpty(i.OuterHtml))
+                    {
+                        txt.AppendLine(i.OuterHtml);
+                    }
+                }
+            }
             string filename = _Logger.SaveToTextFile(txt.ToString(), pReplace);
             _Logger.Log(pCallerId, pLogLevel, "Saved elements to file " + filename);
         }

@@ -93,5 +93,18 @@ namespace DorraLix.Tests
                 Assert.Equal(expected ? "1" : "", field.GetAttribute("value"));
             }
         }
+
+        [Theory]
+        [InlineData(true, "")]
+        [InlineData(false, "b")]
+        public void SaveElementsAsTextWritesTheChosenElementsAfterThePage(bool parentDescendants, string tagName)
+        {
+            using (PageNavigation page = new PageNavigation("<html><body><div id=\"p\"><b>one</b></div></body></html>"))
+            {
+                page.Set("_PrevStepElem", page.Document.GetElementById("p"));
+                page.Call("SaveElementsAsText", "test", LoggingEventLevel.Information, true, true, parentDescendants, tagName);
+                Assert.Contains("<b>one</b>", File.ReadAllText("temp-00.txt").Substring(page.Browser.DocumentText.Length));
+            }
+        }
     }
 }
