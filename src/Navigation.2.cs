@@ -157,11 +157,10 @@ namespace DorraLix
             }
             if (sb.Length > 0)
             {
-                // AppendLine ends every row with Environment.NewLine. Only the final "\n" is
-                // removed, so on Windows a trailing "\r" stays on the result.
-                if (sb.ToString().Substring(sb.ToString().Length - 1) == "\n")
+                // AppendLine ends every row with Environment.NewLine; the final one is removed.
+                if (sb.ToString().EndsWith(Environment.NewLine))
                 {
-                    return sb.ToString().Remove(sb.ToString().Length - 1);
+                    return sb.ToString().Remove(sb.ToString().Length - Environment.NewLine.Length);
                 }
                 else
                 {
@@ -332,8 +331,7 @@ namespace DorraLix
             foreach (HtmlWindow i in _WebBrowser.Document.Window.Frames)
             {
                 txt.AppendLine("Frame name: " + i.Name + "; Frame doc title: " + i.Document.Title);
-                // This appends the document object's ToString, not the frame's HTML.
-                txt.AppendLine(i.Document.ToString());
+                txt.AppendLine(i.Document.GetElementsByTagName("HTML")[0].OuterHtml);
             }
             string filename = _Logger.SaveToTextFile(txt.ToString(), pReplace);
             return filename;
@@ -808,10 +806,9 @@ namespace DorraLix
                 }
                 else
                 {
-                    // Cutting the last two characters removes the trailing ", ". With no OPTION
-                    // children, othersDates is empty and this Substring throws.
-                    Logger.Log("Navigation.SelectElementByDate", LoggingEventLevel.Error, "No matching option for date " + pDateForAssignmt.ToString("dd/MM/yyyy") + ". Available options: " + othersDates.Substring(0, othersDates.Length - 2));
-                    MessageBox.Show("לא נמצאה בחירה המתאימה לתאריך המבוקש (" + pDateForAssignmt.ToString("dd/MM/yyyy") + ").\nאפשרויות הבחירה הן:\n" + othersDates.Substring(0, othersDates.Length - 2) + ".", _Form.Text, MessageBoxButtons.OK, MessageBoxIcon.Error, MessageBoxDefaultButton.Button1, MessageBoxOptions.RightAlign | MessageBoxOptions.RtlReading);
+                    // The trailing ", " is trimmed off the option list.
+                    Logger.Log("Navigation.SelectElementByDate", LoggingEventLevel.Error, "No matching option for date " + pDateForAssignmt.ToString("dd/MM/yyyy") + ". Available options: " + othersDates.TrimEnd(',', ' '));
+                    MessageBox.Show("לא נמצאה בחירה המתאימה לתאריך המבוקש (" + pDateForAssignmt.ToString("dd/MM/yyyy") + ").\nאפשרויות הבחירה הן:\n" + othersDates.TrimEnd(',', ' ') + ".", _Form.Text, MessageBoxButtons.OK, MessageBoxIcon.Error, MessageBoxDefaultButton.Button1, MessageBoxOptions.RightAlign | MessageBoxOptions.RtlReading);
                     _ReturnCode = ReturnCode.CannotFindStartDate;
                     // A failed match also stops the whole process, not just this step.
                     StopProcess(-1);
