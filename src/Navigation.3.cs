@@ -160,7 +160,7 @@ namespace DorraLix
                                 }
                             }
                         }
-                        else if (loggingClassesEvents && act.Contains("LogUsingAttribute="))
+                        else if (loggingClassesEvents && act.Contains("LogUsingAttribute=") && logText.ToString().Contains("= Selected"))
                         {
                             indexEnd = logText.ToString().IndexOf("= Selected");
                             indexStart = logText.ToString().Substring(0, indexEnd).LastIndexOf('\t') + 1;
@@ -437,7 +437,7 @@ namespace DorraLix
 							}
 							switch (parameterTypes[par].ToString().ToLower())
 							{
-								case "int":
+								case "@int@":
 									int.Parse(parameterValues[par].ToString());
 									break;
 								default:

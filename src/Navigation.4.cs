@@ -59,10 +59,10 @@ namespace DorraLix
                             if (elem.TagName.ToUpper() == "OPTION")
                             {
                                 optionTotal++;
-                                // This is a substring match on the inner HTML or value. The loop
-                                // does not break, so if several options match, the last one stays
-                                // selected and sets optionValue and selectedIndex.
-                                if (elem.InnerHtml.Contains(optionData) || elem.GetAttribute("Value").Contains(optionData))
+                                // This is a substring match on the inner HTML or value. Only the
+                                // first matching option is selected, as the validation expects;
+                                // every other option is cleared.
+                                if (!selectedOption && (elem.InnerHtml.Contains(optionData) || elem.GetAttribute("Value").Contains(optionData)))
                                 {
                                     elem.SetAttribute("selected", "selected");
                                     selectedOption = true;
@@ -91,7 +91,8 @@ namespace DorraLix
                                                 // The text after "clickUniqueTagName=" is a tag
                                                 // name. Only the first element with that tag inside
                                                 // elem is clicked.
-                                                HtmlElement innerElemToClick = elem.GetElementsByTagName(subInnerElem.Substring("clickUniqueTagName=".Length, subInnerElem.Length - "clickUniqueTagName=".Length))[0];
+                                                HtmlElementCollection innerElems = elem.GetElementsByTagName(subInnerElem.Substring("clickUniqueTagName=".Length, subInnerElem.Length - "clickUniqueTagName=".Length));
+                                                HtmlElement innerElemToClick = innerElems.Count > 0 ? innerElems[0] : null;
                                                 if (innerElemToClick == null)
                                                 {
                                                     this.Logger.Log("Navigation.NavigateSelectStep", LoggingEventLevel.Error, "no " + subInnerElem.Substring("clickUniqueTagName=".Length, subInnerElem.Length - "clickUniqueTagName=".Length).ToUpper() + " element found within element " + elem.Id);

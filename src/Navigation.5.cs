@@ -205,7 +205,7 @@ namespace DorraLix
                                     // "dd" renders it as "05".
                                     if (sFormat[0] == "dd")
                                     {
-                                        if (pElem.InnerText == dateValue.Day.ToString())
+                                        if (sElementDateValue == dateValue.Day.ToString())
                                         {
                                             result =
                                                pConditionNext == ConditionForNextAction.ElementContainsFromDate || pConditionNext == ConditionForNextAction.ElementContainsToDate;
@@ -824,6 +824,9 @@ namespace DorraLix
                                     int customDate = Int32.Parse(action.Substring(action.IndexOf(' ', Index_Dot) + 1,
                                         action.IndexOf(')', action.IndexOf(' ', Index_Dot)) - action.IndexOf(' ', Index_Dot) - 1));
 
+                                    // The date part to cut starts at "(Today", or at an earlier
+                                    // "workdays".
+                                    Start_Index = Index_Dot;
                                     if (action.Contains("workdays"))
                                     {
                                         if (action.IndexOf("workdays") < Start_Index)

@@ -402,7 +402,7 @@ namespace DorraLix
                     _LoadMsgTimeout = new TimeSpan(0, 0, 0, 1, 525);
                     _Logger.Log("Navigation.InitializeProcess", LoggingEventLevel.Information, "_LoadMsgTimeout was initialized to " + _LoadMsgTimeout);
                 }
-                else if (_InitialLoadTime.Days > 0 || _InitialLoadTime.Hours > 0 || _InitialLoadTime.Minutes > 0 || (_InitialLoadTime.Seconds >= 3 && _InitialLoadTime.Milliseconds >= 50))
+                else if (_InitialLoadTime.Days > 0 || _InitialLoadTime.Hours > 0 || _InitialLoadTime.Minutes > 0 || ((_InitialLoadTime.Seconds * 1000) + _InitialLoadTime.Milliseconds) >= 3050)
                 {
                     //Until now or until last change the recorded responses are 3.05 seconds, or longer. Use 3 seconds and 50 miliseconds (total 3.05) as the timeout period.
                     _LoadMsgTimeout = new TimeSpan(0, 0, 0, 3, 50);
