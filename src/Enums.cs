@@ -290,4 +290,31 @@ namespace DorraLix
         E_ACCESSDENIED = 0x80070005,
         E_FAIL = 0x80004005
     }
+
+    /// <summary>
+    /// Failure, Cancelled and Success keep ReturnCode's numbers; FlagFound adds 2.
+    /// </summary>
+    public enum CheckRowReturnCode
+    {
+        Failure = -1,
+        Cancelled = 0,
+
+        Success = 1,
+        FlagFound = 2,
+    }
+
+    /// <summary>
+    /// Trace sits below every threshold the Logger accepts, so it reaches tempLog.txt only.
+    /// </summary>
+    public enum LoggingEventLevel
+    {
+        Trace = -1,
+        None = 0,
+        Information = 1,
+        Warning = 2,
+        Error = 3,
+        ConfidentialError = 6,
+        OverrideAsInformation = 9,
+        OverrideAsWarning = 10
+    }
 }
