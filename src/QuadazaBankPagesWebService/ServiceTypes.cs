@@ -1,8 +1,5 @@
 using System;
 using System.CodeDom.Compiler;
-using System.Web.Services;
-using System.Web.Services.Protocols;
-using System.Windows.Forms;
 using System.Xml.Serialization;
 namespace DorraLix.QuadazaBankPagesWebService
 {
