@@ -332,7 +332,6 @@ namespace DorraLix
                         {
                             result.Add(rowData);
                         }
-                        int resultCount = result.Count;
                     }
                 }
                 else
@@ -368,7 +367,6 @@ namespace DorraLix
                         {
                             result.Add(rowData);
                         }
-                        int resultCount = result.Count;
                     }
                 }
                 else
@@ -413,7 +411,6 @@ namespace DorraLix
                         {
                             result.Add(rowData);
                         }
-                        int resultCount = result.Count;
                     }
                 }
             }
@@ -452,7 +449,6 @@ namespace DorraLix
                         {
                             result.Add(rowData);
                         }
-                        int resultCount = result.Count;
                     }
                 }
                 else
@@ -462,7 +458,7 @@ namespace DorraLix
             }
             else if (_TableParameters.ContainsKey("ul"))
             {
-                HtmlElement listElem = GetListByParentAndIndex(_TableParameters["ul"]);;
+                HtmlElement listElem = GetListByParentAndIndex(_TableParameters["ul"]);
                 if (listElem != null && listElem.InnerHtml != String.Empty)
                 {
                     foreach (HtmlElement row in listElem.Children)
@@ -485,7 +481,6 @@ namespace DorraLix
                         {
                             result.Add(rowData);
                         }
-                        int resultCount = result.Count;
                     }
                 }
                 else
@@ -534,7 +529,6 @@ namespace DorraLix
         /// </summary>
         private HtmlElement GetTableByParentAndIndex()
         {
-            HtmlElement result = null;
             string[] tableParams = _TableParameters["table"].Split(new char[1] { ',' });
             ArrayList tagNames = new ArrayList(tableParams.Length);
             ArrayList indexes = new ArrayList(tableParams.Length);
@@ -705,7 +699,6 @@ namespace DorraLix
 
         private HtmlElement GetListByParentAndIndex(string parameter)
         {
-            HtmlElement result = null;
             string[] tableParams = parameter.Split(new char[1] { ',' });
             ArrayList tagNames = new ArrayList(tableParams.Length);
             ArrayList indexes = new ArrayList(tableParams.Length);
@@ -747,7 +740,6 @@ namespace DorraLix
             {
                 if (cellPosition.Navigation != null)
                 {
-                    bool skeep = false;
                     foreach (DataRow row in cellPosition.Navigation.Rows)
                     {
                         HTMLTableCell cell = null;
@@ -779,7 +771,6 @@ namespace DorraLix
                                     {
                                         return false;
                                     }
-                                    skeep = true;
                                 }
                                 break;
                             default:
@@ -788,7 +779,6 @@ namespace DorraLix
                                 {
                                     return false;
                                 }
-                                skeep = true;
                                 break;
                         }
                     }
