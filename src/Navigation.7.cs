@@ -552,7 +552,7 @@ namespace DorraLix
             foreach (string tag in tagNames)
             {
                 // A step that finds nothing ends the path with null; the caller sets the error.
-                elem = GetElementByParentAndIndex(elem, (string)tag, (int)indexes[j]);
+                elem = GetElementByParentAndIndex(elem, tag, (int)indexes[j]);
                 if (elem == null)
                 {
                     break;
@@ -719,7 +719,7 @@ namespace DorraLix
             int j = 0;
             foreach (string tag in tagNames)
             {
-                elem = GetElementByParentAndIndex(elem, (string)tag, (int)indexes[j]);
+                elem = GetElementByParentAndIndex(elem, tag, (int)indexes[j]);
                 if (elem == null)
                 {
                     break;

@@ -361,7 +361,7 @@ namespace DorraLix
                 bool GotNextIdElem = false;
                 // Association names beginning with "PrevStepElem" restrict the search to children
                 // of the previous step's element.
-                if (((object)pElemAssoc).ToString().StartsWith("PrevStepElem"))
+                if (pElemAssoc.ToString().StartsWith("PrevStepElem"))
                 {
                     elementsCollectionArray = GetElementByAttributes(_PrevStepElem.Children, elemIds_and_Attrib_and_Values, ref GotNextIdElem, true, pElemAssoc);
                     if (elementsCollectionArray.Count == 0)
