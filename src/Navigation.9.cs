@@ -26,7 +26,7 @@ namespace DorraLix
                 // The split gives [0] the element definition and [1] the text after the timeout
                 // marker. With "x&BankNavigationSeparator &NavigationLoadTimeout+=600", [0] is "x"
                 // and [1] is "600", so extra time becomes restart count plus 600 seconds.
-                string[] relError_and_elementset_and_maybe_NavigationLoadTimeout = _LoadMsgId.Split(new string[] { "&BankNavigationSeparator " + "&NavigationLoadTimeout+=" }, StringSplitOptions.RemoveEmptyEntries);
+                string[] relError_and_elementset_and_maybe_NavigationLoadTimeout = _LoadMsgId.Split(new string[] { SEPARATOR + "&NavigationLoadTimeout+=" }, StringSplitOptions.RemoveEmptyEntries);
                 // The timeout suffix is stripped from _LoadMsgId here, so a later call sees no
                 // marker and keeps only the restart-based extra time.
                 _LoadMsgId = relError_and_elementset_and_maybe_NavigationLoadTimeout[0];
@@ -340,7 +340,7 @@ namespace DorraLix
 
             // Splits on both the separator and "=", so "iframe=true" yields two leading entries
             // that are removed below.
-            string[] elemIds_and_Attrib_and_Values = pElementDef.Split(new string[] { "&BankNavigationSeparator ", "=" }, StringSplitOptions.RemoveEmptyEntries);
+            string[] elemIds_and_Attrib_and_Values = pElementDef.Split(new string[] { SEPARATOR, "=" }, StringSplitOptions.RemoveEmptyEntries);
             if (pElementDef.ToLower().StartsWith("iframe="))
             {
                 // Reads the four characters after "iframe="; any value other than "true" means
