@@ -300,15 +300,15 @@ namespace DorraLix
                     HTMLTable tableClass = (HTMLTable)tableElem.DomElement;
                     // Rows come from the DOM table object and are mapped back to WinForms
                     // elements, because the row parser works on HtmlElement.
-                    foreach (IHTMLElement row_ in ((DispHTMLTable)tableClass).rows)
+                    foreach (IHTMLElement row in ((DispHTMLTable)tableClass).rows)
                     {
                         HtmlElement rowElem=null;
                         try
                         {
                             // The cast acts as a type check: a row that is not a table row is
                             // caught below, ends the page and sets ErrorGettingPages.
-                            HTMLTableRowClass row = (HTMLTableRowClass)row_;
-                            rowElem = GetRowAsHtmlElement(tableElem, row_, 0);
+                            HTMLTableRowClass tableRow = (HTMLTableRowClass)row;
+                            rowElem = GetRowAsHtmlElement(tableElem, row, 0);
                         }
                         catch (Exception e)
                         {
@@ -377,17 +377,17 @@ namespace DorraLix
             else if (_TableParameters.ContainsKey("className"))
             {
                 string[] attributes = new string[] { "className", _TableParameters["className"] };
-                bool multipleMatched=false;
-                ArrayList found = GetElementByAttributes(_WebBrowser.Document.GetElementsByTagName("table"), attributes, ref multipleMatched, true, ElementAssociation.NULL);
+                bool matched=false;
+                ArrayList found = GetElementByAttributes(_WebBrowser.Document.GetElementsByTagName("table"), attributes, ref matched, true, ElementAssociation.NULL);
                 if (found.Count == 0)
                 {
                     _Logger.Log("Navigation.GetDataFromTablePage", LoggingEventLevel.Error, "No matches for " + _TableParameters["className"].ToString());
                     _ReturnCode = ReturnCode.ErrorGettingPages;
                     return result;
                 }
-                // Rows are read from the first match only when multipleMatched is set. When it is
+                // Rows are read from the first match only when matched is set. When it is
                 // not set, nothing is read and no error code is set.
-                if (multipleMatched)
+                if (matched)
                 {
                     tableElem = (HtmlElement)found[0];
                     HTMLTable tableClass = (HTMLTable)tableElem.DomElement;
@@ -420,11 +420,11 @@ namespace DorraLix
                 if (tableElem != null && tableElem.InnerHtml != String.Empty)
                 {
                     HTMLTable tableClass = (HTMLTable)tableElem.DomElement;
-                    foreach (IHTMLElement row_ in ((DispHTMLTable)tableClass).rows)
+                    foreach (IHTMLElement row in ((DispHTMLTable)tableClass).rows)
                     {
                         try
                         {
-                            HTMLTableRowClass row = (HTMLTableRowClass)row_;
+                            HTMLTableRowClass tableRow = (HTMLTableRowClass)row;
                         }
                         catch (Exception e)
                         {
@@ -434,7 +434,7 @@ namespace DorraLix
                         }
                         ++rowCounter;
                         HtmlElement rowElem = null;
-                        rowElem = GetRowAsHtmlElement(tableElem, row_, 0);
+                        rowElem = GetRowAsHtmlElement(tableElem, row, 0);
                         RowData rowData = null;
                         if (!GetDataFromTableRow(rowElem, out rowData, "[page " + _PageCounter.ToString() + " row " + rowCounter.ToString() + "]", ref discardPrecedingRows))
                         {
@@ -496,12 +496,12 @@ namespace DorraLix
         /// where rows sit under a section such as tbody. The level limit of 2 stops the search from
         /// going deeper than that.
         /// </summary>
-        private HtmlElement GetRowAsHtmlElement(HtmlElement table, IHTMLElement row_, int level)
+        private HtmlElement GetRowAsHtmlElement(HtmlElement table, IHTMLElement domRow, int level)
         {
             HtmlElement result = null;
             foreach (HtmlElement row in table.Children)
             {
-                if (row_ == row.DomElement)
+                if (domRow == row.DomElement)
                 {
                     result = row;
                     break;
@@ -512,10 +512,10 @@ namespace DorraLix
             {
                 foreach (HtmlElement child in table.Children)
                 {
-                    HtmlElement r = GetRowAsHtmlElement(child, row_, level);
-                    if (r != null)
+                    HtmlElement rowElem = GetRowAsHtmlElement(child, domRow, level);
+                    if (rowElem != null)
                     {
-                        return r;
+                        return rowElem;
                     }
                 }
             }
@@ -537,15 +537,15 @@ namespace DorraLix
             {
                 // Splitting "div[1]" on brackets gives {"div","1"}. Any other shape, such as a
                 // missing index or extra brackets, is rejected.
-                string[] str = tableParams[i].Split(new char[2] { '[', ']' }, StringSplitOptions.RemoveEmptyEntries);
-                if (str.Length != 2)
+                string[] tagAndIndex = tableParams[i].Split(new char[2] { '[', ']' }, StringSplitOptions.RemoveEmptyEntries);
+                if (tagAndIndex.Length != 2)
                 {
                     this.Logger.Log("Navigation.GetTableByParentAndIndex", LoggingEventLevel.Error, "invalid \"element\" for GetTableReadingDefinitions");
                     _ReturnCode = ReturnCode.ErrorGettingPages;
                     return null;
                 }
                 tagNames.Add(tableParams[i].Substring(0, tableParams[i].IndexOf('[')));
-                indexes.Add(int.Parse(str[1]));
+                indexes.Add(int.Parse(tagAndIndex[1]));
             }
             elem = _PrevStepElem;
             int j = 0;
@@ -705,15 +705,15 @@ namespace DorraLix
             HtmlElement elem;
             for (int i = 0; i < tableParams.Length; ++i)
             {
-                string[] str = tableParams[i].Split(new char[2] { '[', ']' }, StringSplitOptions.RemoveEmptyEntries);
-                if (str.Length != 2)
+                string[] tagAndIndex = tableParams[i].Split(new char[2] { '[', ']' }, StringSplitOptions.RemoveEmptyEntries);
+                if (tagAndIndex.Length != 2)
                 {
                     this.Logger.Log("Navigation.GetListByParentAndIndex", LoggingEventLevel.Error, "invalid \"element\" for GetTableReadingDefinitions");
                     _ReturnCode = ReturnCode.ErrorGettingPages;
                     return null;
                 }
                 tagNames.Add(tableParams[i].Substring(0, tableParams[i].IndexOf('[')));
-                indexes.Add(int.Parse(str[1]));
+                indexes.Add(int.Parse(tagAndIndex[1]));
             }
             elem = _PrevStepElem;
             int j = 0;
@@ -756,11 +756,11 @@ namespace DorraLix
                                 // on both SEPARATOR and "=" gives the flat name/value array that
                                 // the matchers expect.
                                 string[] attributes = row["Element"].ToString().Split(new string[2] { SEPARATOR, "=" }, StringSplitOptions.RemoveEmptyEntries);
-                                bool multiple = false;
-                                IHTMLElement elem = GetElementByAttributes(cellChildrenCollection, attributes, ref multiple);
-                                // The value is written only when the multiple flag comes back set;
+                                bool found = false;
+                                IHTMLElement elem = GetElementByAttributes(cellChildrenCollection, attributes, ref found);
+                                // The value is written only when the found flag comes back set;
                                 // in every other case the cell is treated as not found.
-                                if (multiple)
+                                if (found)
                                 {
                                     pRowData.SetValue(elem.innerText, cellPos, _Logger, _IsCreditCard);
                                 }
