@@ -19,21 +19,21 @@ namespace DorraLix
             // than the last; may go negative via the file setting below.
             TimeSpan extraTime = new TimeSpan(0, 0, _RestartCounter); //extra time can be negative
 
-            HtmlElement _LoadMsgElem = null;
+            HtmlElement loadMsgElem = null;
             if (_LoadMsgAlg != LoadMsgAlgorithm.WaitByFactor && _LoadMsgAlg != LoadMsgAlgorithm.WaitMilliseconds && _LoadMsgAlg != LoadMsgAlgorithm.WaitCycles && _LoadMsgAlg != LoadMsgAlgorithm.WaitForBrowserRefresh &&
                 _LoadMsgId.Contains(SEPARATOR) && _LoadMsgId.Contains("&NavigationLoadTimeout+="))
             {
                 // The split gives [0] the element definition and [1] the text after the timeout
                 // marker. With "x&BankNavigationSeparator &NavigationLoadTimeout+=600", [0] is "x"
                 // and [1] is "600", so extra time becomes restart count plus 600 seconds.
-                string[] relError_and_elementset_and_maybe_NavigationLoadTimeout = _LoadMsgId.Split(new string[] { SEPARATOR + "&NavigationLoadTimeout+=" }, StringSplitOptions.RemoveEmptyEntries);
+                string[] elementDefAndTimeout = _LoadMsgId.Split(new string[] { SEPARATOR + "&NavigationLoadTimeout+=" }, StringSplitOptions.RemoveEmptyEntries);
                 // The timeout suffix is stripped from _LoadMsgId here, so a later call sees no
                 // marker and keeps only the restart-based extra time.
-                _LoadMsgId = relError_and_elementset_and_maybe_NavigationLoadTimeout[0];
+                _LoadMsgId = elementDefAndTimeout[0];
                 int addedExtraTime = 0;
                 // A non-numeric suffix leaves extraTime at the restart-only value instead of
                 // failing the step.
-                if (int.TryParse(relError_and_elementset_and_maybe_NavigationLoadTimeout[1], out addedExtraTime)) extraTime = new TimeSpan(0, 0, _RestartCounter + addedExtraTime);
+                if (int.TryParse(elementDefAndTimeout[1], out addedExtraTime)) extraTime = new TimeSpan(0, 0, _RestartCounter + addedExtraTime);
             }
             if (_ExtraTimeFromFile != 0) //after the next line extraTime.TotalMilliseconds is positive (with or without the additional)
             {
@@ -50,7 +50,7 @@ namespace DorraLix
                 _LoadMsgAlg != LoadMsgAlgorithm.WaitForPageURL && _LoadMsgAlg != LoadMsgAlgorithm.WaitForContentsToChange &&
                 !_LoadMsgId.Contains(SEPARATOR) && !_LoadMsgId.Contains("="))
             {
-                _LoadMsgElem = GetElementById(_LoadMsgId, _UseCurrent_Frame, false);
+                loadMsgElem = GetElementById(_LoadMsgId, _UseCurrent_Frame, false);
             }
             bool loadMsgIsVisible = false;
             LoggingEventLevel extraTimeEventLevel = LoggingEventLevel.None;
@@ -66,7 +66,7 @@ namespace DorraLix
                     if (_LoadMsgId.Contains(SEPARATOR) || _LoadMsgId.Contains("="))
                         loadMsgIsVisible = IsVisible(_LoadMsgId, _LoadMsgAlg == LoadMsgAlgorithm.WaitForElementToDisappearCurrentFrame);
                     else
-                        loadMsgIsVisible = IsVisible(_LoadMsgElem);
+                        loadMsgIsVisible = IsVisible(loadMsgElem);
                     if (!loadMsgIsVisible)
                     {
                         if (_LoadMsgState >= 1) _LoadMsgState = 3;
@@ -84,7 +84,7 @@ namespace DorraLix
                     if (_LoadMsgId.Contains(SEPARATOR) || _LoadMsgId.Contains("="))
                         loadMsgIsVisible = IsVisible(_LoadMsgId, _LoadMsgAlg == LoadMsgAlgorithm.WaitForElementToAppearCurrentFrame);
                     else
-                        loadMsgIsVisible = IsVisible(_LoadMsgElem);
+                        loadMsgIsVisible = IsVisible(loadMsgElem);
                     if (!loadMsgIsVisible)
                     {
                         _LoadMsgState = 0;
@@ -101,7 +101,7 @@ namespace DorraLix
                     if (_LoadMsgId.Contains(SEPARATOR) || _LoadMsgId.Contains("="))
                         loadMsgIsVisible = IsVisible(_LoadMsgId, _LoadMsgAlg == LoadMsgAlgorithm.WaitForElementToReappearCurrentFrame);
                     else
-                        loadMsgIsVisible = IsVisible(_LoadMsgElem);
+                        loadMsgIsVisible = IsVisible(loadMsgElem);
                     if (!loadMsgIsVisible)
                     {
                         if (_LoadMsgState >= 1) _LoadMsgState = 2;
@@ -259,9 +259,9 @@ namespace DorraLix
                                     int tableNumber = int.Parse(paramStr[i].Substring(paramStr[i].IndexOf('[') + 1, paramStr[i].IndexOf(']') - paramStr[i].IndexOf('[') - 1));
                                     if (ch.TagName.ToLower() == tableTag && tableCount == tableNumber)
                                     {
-                                        decimal someValue;
-                                        if (!FileManager.TryParseDecimal(ch.InnerText, out someValue)) break;
-                                        currentValue += someValue;
+                                        decimal childValue;
+                                        if (!FileManager.TryParseDecimal(ch.InnerText, out childValue)) break;
+                                        currentValue += childValue;
                                         i++;
                                     }
                                     tableCount++;
