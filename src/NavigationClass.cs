@@ -26,8 +26,8 @@ namespace DorraLix
             HtmlElement lastTblRow = null;
             string lastSelectorTable = string.Empty;
             string TablePairOption = string.Empty;
-            char cChar = '=';
-            bool TableNameFound = false;
+            char operatorChar = '=';
+            bool rowMatched = false;
 
             RowActionType RowActionType = RowActionType.GetTransOnly;
             RowData rowData = null;
@@ -135,16 +135,16 @@ namespace DorraLix
                             //For CAL and Max HashhachnasotNOhov
                             else if (_TableParameters.ContainsKey("className"))
                             {
-                                string[] arr = { "className", (_TableParameters["className"]) };
-                                Elemlist = GetElementByAttributes(_WebBrowser.Document.GetElementsByTagName("table"), arr, ref bFound, true);
+                                string[] attributes = { "className", (_TableParameters["className"]) };
+                                Elemlist = GetElementByAttributes(_WebBrowser.Document.GetElementsByTagName("table"), attributes, ref bFound, true);
                                 descriptionSearchtype = descriptionSearchtype + _TableParameters["className"].ToString();
                                 if (Elemlist.Count == 0) { _Logger.Log("Navigation.GetCellPositions", LoggingEventLevel.Error, descriptionSearchtype); return false; }
                                 tableElem = (HtmlElement)Elemlist[0];
                             }
                             else if (_TableParameters.ContainsKey("childClassName"))
                             {
-                                string[] arr = { "childClassName", (_TableParameters["childClassName"]) };
-                                Elemlist = GetElementByAttributes(_WebBrowser.Document.GetElementsByTagName("table"), arr, ref bFound, true);
+                                string[] attributes = { "childClassName", (_TableParameters["childClassName"]) };
+                                Elemlist = GetElementByAttributes(_WebBrowser.Document.GetElementsByTagName("table"), attributes, ref bFound, true);
                                 descriptionSearchtype = descriptionSearchtype + _TableParameters["childClassName"].ToString();
                                 if (Elemlist.Count == 0) { _Logger.Log("Navigation.GetCellPositions", LoggingEventLevel.Error, descriptionSearchtype); return false; }
                                 tableElem = (HtmlElement)Elemlist[0];
@@ -181,7 +181,7 @@ namespace DorraLix
                                             elem = GetRowAsHtmlElement(tableElem, tableRow);
                                             if (myElemAttribute != null)
                                             {
-                                                if (CheckRowByParameter(elem, lastSelectorTable, ref TableNameFound, ref RowActionType, ref rowData, TablePairOption) == CheckRowReturnCode.Failure)
+                                                if (CheckRowByParameter(elem, lastSelectorTable, ref rowMatched, ref RowActionType, ref rowData, TablePairOption) == CheckRowReturnCode.Failure)
                                                 {
                                                     _Logger.Log("Navigation.GetCellPositions", LoggingEventLevel.Error, "cannot classify row " + lastSelectorTable);
                                                     return false;
@@ -205,7 +205,7 @@ namespace DorraLix
                                             _RowSelectParameters.GetRowDefiningPair(ref myElemAttribute, ref TablePairOption);
                                             if (myElemAttribute != null)
                                             {
-                                                if (CheckRowByParameter(child, lastSelectorTable, ref TableNameFound, ref RowActionType, ref rowData, TablePairOption) == CheckRowReturnCode.Failure)
+                                                if (CheckRowByParameter(child, lastSelectorTable, ref rowMatched, ref RowActionType, ref rowData, TablePairOption) == CheckRowReturnCode.Failure)
                                                 {
                                                     _Logger.Log("Navigation.GetCellPositions", LoggingEventLevel.Error, "cannot classify row " + lastSelectorTable);
                                                     return false;
@@ -231,8 +231,8 @@ namespace DorraLix
 
                             // '=' is tested before '^', so an identifier containing both is
                             // treated as an exact match split at the first '='.
-                            if (colIden.IndexOf('=') > -1) { operatorDescription = "Equals"; cChar = '='; }
-                            else if (colIden.IndexOf('^') > -1) { operatorDescription = "Match"; cChar = '^'; }
+                            if (colIden.IndexOf('=') > -1) { operatorDescription = "Equals"; operatorChar = '='; }
+                            else if (colIden.IndexOf('^') > -1) { operatorDescription = "Match"; operatorChar = '^'; }
 
                             // Bad syntax only logs a warning and falls back to the configured
                             // positions. Both columns must then hold ints, or the cast throws into
@@ -249,8 +249,8 @@ namespace DorraLix
                                 // Example: "className=amount" gives ColName "className" and ColVal
                                 // "amount". Only the name "className" is acted on. Any other name
                                 // leaves iColumn at -1, so the configured position stays.
-                                ColName = colIden.Substring(0, colIden.IndexOf(cChar));
-                                ColVal = colIden.Substring(colIden.IndexOf(cChar) + 1);
+                                ColName = colIden.Substring(0, colIden.IndexOf(operatorChar));
+                                ColVal = colIden.Substring(colIden.IndexOf(operatorChar) + 1);
                                 //Iterate all cell in row -> check if match cell tag condition 
                                 icountChildren = 0;
                                 if (_TransactionsInHtmlTable)
