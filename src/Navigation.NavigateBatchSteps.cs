@@ -177,8 +177,8 @@ namespace DorraLix
                                 // they are invoked in that order on the same element, and empty
                                 // entries are dropped.
                                 string[] splitter = Action.Split(new string[] { SEPARATOR }, StringSplitOptions.RemoveEmptyEntries);
-                                foreach (string s in splitter)
-                                    elem.InvokeMember(s);
+                                foreach (string actionVerb in splitter)
+                                    elem.InvokeMember(actionVerb);
                             }
                             else if (CondForNextAction == ConditionForNextAction.NULL)
                                 return ExecuteRestartStep(ActionType, true);
@@ -239,7 +239,7 @@ namespace DorraLix
                                 return StopProcess();
                             }
 
-                            bool dummyFound = false;
+                            bool fromDateFound = false;
                             // Element holds attribute/value pairs; splitting on both SEPARATOR and
                             // "=" gives a flat list of alternating names and values.
                             string[] HTMLAttributesArr = Element.Split(new string[] { SEPARATOR, "=" }, StringSplitOptions.RemoveEmptyEntries);
@@ -247,11 +247,11 @@ namespace DorraLix
 
                             // Searches only the children of the previous step's element, at any
                             // depth, with date-part matching allowed.
-                            ArrayList alElem = GetElementByAttributes(_PrevStepElem.Children, HTMLAttributesArr, ref dummyFound, true, ElementAssociation.PrevStepElemAny);
+                            ArrayList alElem = GetElementByAttributes(_PrevStepElem.Children, HTMLAttributesArr, ref fromDateFound, true, ElementAssociation.PrevStepElemAny);
                             
                             // A missing date field is not an error here; the step still advances
                             // with found = false so the condition can branch.
-                            if (dummyFound == false)
+                            if (fromDateFound == false)
                             {
                                 _Logger.Log("Navigation.NavigateBatchSteps", LoggingEventLevel.None, "Element not found. No date correction needed.");
                             }
@@ -275,7 +275,7 @@ namespace DorraLix
                                 }
                             }
 
-                            if (AdvanceToNextAction(ref NextStep, ActionType, CondForNextAction, dummyFound, FromDateElem, CustomLogAction) == false)
+                            if (AdvanceToNextAction(ref NextStep, ActionType, CondForNextAction, fromDateFound, FromDateElem, CustomLogAction) == false)
                                 return false;
                             break;
                         case ActionType.ValidateAndReAssignDate:
@@ -376,8 +376,8 @@ namespace DorraLix
                             if (foundElem)
                             {
                                 string[] splitter = Action.Split(new string[] { SEPARATOR }, StringSplitOptions.RemoveEmptyEntries);
-                                foreach (string s in splitter)
-                                    htmlElem.InvokeMember(s);
+                                foreach (string actionVerb in splitter)
+                                    htmlElem.InvokeMember(actionVerb);
                             }
                             else
                                 return ExecuteRestartStep(ActionType, false);
@@ -474,8 +474,8 @@ namespace DorraLix
                             }
                             htmlElemX = htmlElemX.Parent;
                             string[] splitterX = Action.Split(new string[] { SEPARATOR }, StringSplitOptions.RemoveEmptyEntries);
-                            foreach (string s in splitterX)
-                                htmlElemX.InvokeMember(s);
+                            foreach (string actionVerb in splitterX)
+                                htmlElemX.InvokeMember(actionVerb);
                             AdvanceToNextAction(ref NextStep, ActionType, CondForNextAction, true, CustomLogAction);
                             break;
                         case ActionType.AdvanceAccordingToElementByAttributes:
@@ -754,16 +754,16 @@ namespace DorraLix
                                 string[] allArgs = htmlAttributesEPArrX[argIndexer].Split(new char[] { ',' });
                                 ArrayList AllTags = new ArrayList(allArgs.Length);
                                 ArrayList AllTagsClasses = new ArrayList(allArgs.Length);
-                                foreach (string s1 in allArgs)
+                                foreach (string pathEntry in allArgs)
                                 {
-                                    string[] args1 = s1.Split(new char[] { '[', ']' }, StringSplitOptions.RemoveEmptyEntries);
+                                    string[] tagAndSelector = pathEntry.Split(new char[] { '[', ']' }, StringSplitOptions.RemoveEmptyEntries);
 
                                     // Each entry must contain exactly one tag and one selector;
                                     // any other shape stops the process.
-                                    if (args1.Length == 2)
+                                    if (tagAndSelector.Length == 2)
                                     {
-                                        AllTags.Add(args1[0]);
-                                        AllTagsClasses.Add(args1[1]);
+                                        AllTags.Add(tagAndSelector[0]);
+                                        AllTagsClasses.Add(tagAndSelector[1]);
                                     }
                                     else
                                     {
@@ -773,18 +773,18 @@ namespace DorraLix
                                 }
                                 int i = 0;
                                 int indexOfIndex = 0;
-                                foreach (string s1 in AllTags)
+                                foreach (string tag in AllTags)
                                 {
                                     int j = 0;
                                     // A numeric selector is an index; anything else is used as a
                                     // class name.
                                     if (int.TryParse(AllTagsClasses[i].ToString(), out j))
                                     {
-                                        _PrevStepElem = GetElementByParentAndIndex(_PrevStepElem, s1, j);
+                                        _PrevStepElem = GetElementByParentAndIndex(_PrevStepElem, tag, j);
                                     }
                                     else
                                     {
-                                        _PrevStepElem = GetElementByParentAndClassName(_PrevStepElem, s1,AllTagsClasses[i].ToString());
+                                        _PrevStepElem = GetElementByParentAndClassName(_PrevStepElem, tag,AllTagsClasses[i].ToString());
                                         // Only the class-name lookup breaks early on a miss;
                                         // indexIndex then records the entry that failed.
                                         if (_PrevStepElem == null)
@@ -846,8 +846,8 @@ namespace DorraLix
                             if (foundElement3 != null)
                             {
                                 string[] splitter = Action.Split(new string[] { SEPARATOR }, StringSplitOptions.RemoveEmptyEntries);
-                                foreach (string s in splitter)
-                                    foundElement3.InvokeMember(s);
+                                foreach (string actionVerb in splitter)
+                                    foundElement3.InvokeMember(actionVerb);
                             }
                             else if (CondForNextAction == ConditionForNextAction.NULL)
                                 return ExecuteRestartStep(ActionType, true);
@@ -863,8 +863,8 @@ namespace DorraLix
                             if (found7)
                             {
                                 string[] splitter1 = Action.Split(new string[] { SEPARATOR }, StringSplitOptions.RemoveEmptyEntries);
-                                foreach (string s1 in splitter1)
-                                    foundElement4.InvokeMember(s1);
+                                foreach (string actionVerb in splitter1)
+                                    foundElement4.InvokeMember(actionVerb);
                             }
                             else
                             {
