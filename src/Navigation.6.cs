@@ -759,19 +759,19 @@ namespace DorraLix
                 if (attributes[attributes.Length - 1].Substring("&Navigation@".Length, 9) == "StartDate"
                         || attributes[attributes.Length - 1].Substring("&Navigation@".Length, 7) == "EndDate")
                 {
-                    string numberFormat = "";
+                    string datePartFormat = "";
                     int substringIndex = attributes[attributes.Length - 1].IndexOf("(\"") + 2;
                     int substringInnerIndex = attributes[attributes.Length - 1].IndexOf("\")");
                     // The first ("…") holds the date part, dd or MMMM. The second ("…") holds a
                     // composite format string for string.Format.
-                    numberFormat = attributes[attributes.Length - 1].Substring(substringIndex, substringInnerIndex - substringIndex);
+                    datePartFormat = attributes[attributes.Length - 1].Substring(substringIndex, substringInnerIndex - substringIndex);
 
                     string format = "";
                     substringIndex = attributes[attributes.Length - 1].IndexOf("(\"", substringInnerIndex + 1) + 2;
                     substringInnerIndex = attributes[attributes.Length - 1].IndexOf("\")", substringIndex + 1);
                     format = attributes[attributes.Length - 1].Substring(substringIndex, substringInnerIndex - substringIndex);
 
-                    if (numberFormat == "dd")
+                    if (datePartFormat == "dd")
                     {
                         if (attributes[attributes.Length - 1].Substring("&Navigation@".Length, 9) == "StartDate")
                         {
@@ -785,17 +785,17 @@ namespace DorraLix
                             attributes[attributes.Length - 1] = string.Format(format, DateTime.Now.AddDays(_DaysForEndDate).Day);
                         }
                     }
-                    if (numberFormat == "MMMM")
+                    if (datePartFormat == "MMMM")
                     {
                         if (attributes[attributes.Length - 1].Substring("&Navigation@".Length, 9) == "StartDate")
                         {
                             // For MMMM the format string is ignored and the month name comes from
                             // the current culture.
-                            attributes[attributes.Length - 1] = DateTime.Now.AddDays(_DaysForStartDate).ToString(numberFormat);
+                            attributes[attributes.Length - 1] = DateTime.Now.AddDays(_DaysForStartDate).ToString(datePartFormat);
                         }
                         else if (attributes[attributes.Length - 1].Substring("&Navigation@".Length, 7) == "EndDate")
                         {
-                            attributes[attributes.Length - 1] = DateTime.Now.AddDays(_DaysForEndDate).ToString(numberFormat);
+                            attributes[attributes.Length - 1] = DateTime.Now.AddDays(_DaysForEndDate).ToString(datePartFormat);
                         }
                     }
                 }
