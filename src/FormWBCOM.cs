@@ -72,7 +72,7 @@ namespace DorraLix
                 dlgAccount = new FormGetAccount(pBankId, pCurrencyCode);
 
                 // Returns "0;" without showing the dialog when initialisation failed.
-                if (((FormsInterface)dlgAccount).Initialized == false)
+                if (dlgAccount.Initialized == false)
                     return 0 + ";";
                 dlgAccount.ShowDialog();
                 // Format "code;account", where the code comes from the shared static Navigation
@@ -137,7 +137,7 @@ namespace DorraLix
                                     ref bankPages, ref balance, pCCIdentification, pSaveAs, pPrint);
 
                 // Returns "0;balance" with no pages when the form could not initialise.
-                if (((FormsInterface)form).Initialized == false)
+                if (form.Initialized == false)
                     return 0 + ";" + balance;
 
                 form.ShowDialog();
