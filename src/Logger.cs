@@ -27,7 +27,7 @@ namespace DorraLix
 		public Logger(LoggingEventLevel pLogLevel)
 		{
 			FileManager.Delete("tempLog.txt");
-			if (((int) pLogLevel) > 3 || ((int) pLogLevel) < (int) LoggingEventLevel.None)
+			if (pLogLevel > LoggingEventLevel.Error || pLogLevel < LoggingEventLevel.None)
 			{
 				m_EventLevelsToLog = LoggingEventLevel.None;
 			}
@@ -106,8 +106,8 @@ namespace DorraLix
 
 			// Log.txt receives only levels at or above the threshold and never ConfidentialError,
 			// so confidential text stays in tempLog.txt.
-			if ((((int)EventLevelsToLog) != (int)LoggingEventLevel.None) && ((int)eventLevel != ((int)LoggingEventLevel.None)) &&
-				(eventLevel != LoggingEventLevel.ConfidentialError) && ((int)eventLevel >= (int)EventLevelsToLog))
+			if ((EventLevelsToLog != LoggingEventLevel.None) && (eventLevel != LoggingEventLevel.None) &&
+				(eventLevel != LoggingEventLevel.ConfidentialError) && (eventLevel >= EventLevelsToLog))
 			{
 				return (int) WriteLogLine(strLogLine);
 			}
@@ -135,7 +135,7 @@ namespace DorraLix
 
 		public int LineFeedAndDateLogFile()
 		{
-			if (((int) EventLevelsToLog) > ((int) LoggingEventLevel.None))
+			if (EventLevelsToLog > LoggingEventLevel.None)
 			{
 				WriteLogLine(String.Empty);
 				WriteLogLine(DateTime.Now.ToShortDateString());
