@@ -244,11 +244,11 @@ namespace DorraLix
 			for (int i = 0; i < arrSection.Count; i++ ) 
 			{
 					string line = arrSection[i].ToString();
-					bool test = (line.Length >= key.Length);
-					if (test) 
+					bool matches = (line.Length >= key.Length);
+					if (matches) 
 					{
-						test = (line.Substring(0, key.Length) == key);
-						if (test) 
+						matches = (line.Substring(0, key.Length) == key);
+						if (matches) 
 						{
 					
 							int iEqui = (line.IndexOf('=') + 1);
@@ -258,8 +258,8 @@ namespace DorraLix
 								// Only an exact match of the text before "=" counts, so "Key2="
 								// does not match key "Key", and "Key = x" with spaces also does
 								// not match.
-								test = (line.Substring(0, (iEqui - 1)) == key);
-								if (test)
+								matches = (line.Substring(0, (iEqui - 1)) == key);
+								if (matches)
 								{
 									value = line.Substring(iEqui).Trim();
 									// Because i counts from the header, i + iStartSectionLine is
@@ -624,7 +624,6 @@ namespace DorraLix
 			int latinStart = -1;
             for (int i = charArray.Length - 1; i > -1; i--)
             {
-				char chr = charArray[i];
                 if (latinStart > -1)
                 {
 					for (int j = i; j > -1; j--)
@@ -725,10 +724,8 @@ namespace DorraLix
 
 			try
 			{
-				foreach (char chOrg in pInput)
+				foreach (char ch in pInput)
                 {
-					char ch = (char)chOrg;
-
                     switch (ch)
                     {
                         case '\u202D':
