@@ -13,8 +13,6 @@ namespace DorraLix
         /// </summary>
         public static bool CheckRows(ArrayList pList, Logger pLogger, bool pIsCreditCard, ArrayList pCellPositions)
         {
-            bool ret = true;
-
             for (int i = 1; i < pList.Count; i++)
             {
                 RowData thisRow = (RowData)pList[i];
@@ -38,7 +36,7 @@ namespace DorraLix
                 }
             }
 
-            return ret;
+            return true;
         }
 
         /// <summary>
@@ -50,17 +48,17 @@ namespace DorraLix
         {
             if (pList.Count == 0)
                 return false;
-            // True while no anchor balance has been found yet, despite the name.
-            bool balanceInitialized = true;
+            // True while no anchor balance has been found yet.
+            bool balanceNotFound = true;
             decimal balance = 0;
             for (int i = 0; i < pList.Count; i++)
             {
-                if (balanceInitialized)
+                if (balanceNotFound)
                 {
                     if (((RowData)pList[i]).Balance != null)
                     {
                         balance = (decimal)((RowData)pList[i]).Balance;
-                        balanceInitialized = false;
+                        balanceNotFound = false;
                     }
                 }
                 else
@@ -70,7 +68,7 @@ namespace DorraLix
                     thisRow.Balance = balance;
                 }
             }
-            if (balanceInitialized)
+            if (balanceNotFound)
             {
                 pLogger.Log("InterRowDataOperations.RecalculateBalance", LoggingEventLevel.Warning, "No balance in results to recalculte by");
                 return false;
