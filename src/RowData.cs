@@ -333,9 +333,9 @@ namespace DorraLix
                     {
                         System.Globalization.DateTimeFormatInfo hebrewDateInfo = System.Globalization.CultureInfo.CreateSpecificCulture(_culture).DateTimeFormat;
                         System.Text.StringBuilder dayNames = new System.Text.StringBuilder();
-                        for (System.DayOfWeek i2 = System.DayOfWeek.Sunday; i2 <= System.DayOfWeek.Saturday; i2++)
+                        for (System.DayOfWeek day = System.DayOfWeek.Sunday; day <= System.DayOfWeek.Saturday; day++)
                         {
-                            dayNames.Append(hebrewDateInfo.GetAbbreviatedDayName(i2) + " ");
+                            dayNames.Append(hebrewDateInfo.GetAbbreviatedDayName(day) + " ");
                         }
                         // Split on spaces and on the word followed by a no-break space, so each
                         // abbreviated day name is a separate token that can be stripped from the
@@ -423,28 +423,28 @@ namespace DorraLix
                 return;
             }
 
-            int i = 0;
+            int cellCount = 0;
             if (row.DomElement.GetType() == typeof(mshtml.HTMLTableRowClass))
             {
                 _row = (mshtml.HTMLTableRowClass)row.DomElement;
-                i = _row.cells.length;
+                cellCount = _row.cells.length;
             }
             else
             {
                 _rowElement = row;
-                i = _rowElement.Children.Count;
+                cellCount = _rowElement.Children.Count;
             }
 
             // Credit-card rows may have five cells; all other rows need at least six.
-            if ((!isCreditCard && i < 6)
-                || (isCreditCard && i < 5))
+            if ((!isCreditCard && cellCount < 6)
+                || (isCreditCard && cellCount < 5))
             {
-                logger.Log("RowData.InitializeCellPositions", LoggingEventLevel.Error, rowId + " contains only " + i.ToString() + " cells");
+                logger.Log("RowData.InitializeCellPositions", LoggingEventLevel.Error, rowId + " contains only " + cellCount.ToString() + " cells");
                 _errorGettingPages = true;
                 return;
             }
 
-            _cells = new string[i];
+            _cells = new string[cellCount];
             _rowId = rowId;
             CellPositions cp = null;
             int j = 0;
@@ -483,35 +483,35 @@ namespace DorraLix
                 // first digit to the last digit, e.g. "Date: 15/03/2024." becomes "15/03/2024".
                 if (!System.DateTime.TryParse(_cells.GetValue(_positions[DATECELL].CellPosition).ToString(), out _valueDate))
                 {
+                    int digit = 0;
+                    int firstDigitIndex = 0;
+                    int lastDigitIndex = 0;
                     int i = 0;
-                    int i3 = 0;
-                    int i4 = 0;
-                    int i5 = 0;
                     char[] cArr = _cells.GetValue(_positions[DATECELL].CellPosition).ToString().ToCharArray();
-                    for (i5 = 0; i5 < cArr.Length; i5++)
+                    for (i = 0; i < cArr.Length; i++)
                     {
-                        if (int.TryParse(cArr[i5].ToString(), out i))
+                        if (int.TryParse(cArr[i].ToString(), out digit))
                         {
-                            i3 = i5;
+                            firstDigitIndex = i;
                             break;
                         }
                     }
-                    for (i5 = cArr.Length - 1; i5 > i3; i5--)
+                    for (i = cArr.Length - 1; i > firstDigitIndex; i--)
                     {
-                        if (int.TryParse(cArr[i5].ToString(), out i))
+                        if (int.TryParse(cArr[i].ToString(), out digit))
                         {
-                            i4 = i5;
+                            lastDigitIndex = i;
                             break;
                         }
                     }
-                    // i4 stays 0 when there is no digit after i3, so fewer than two digits means
-                    // the text cannot be a date.
-                    if (i4 > i3)
+                    // lastDigitIndex stays 0 when there is no digit after firstDigitIndex, so fewer
+                    // than two digits means the text cannot be a date.
+                    if (lastDigitIndex > firstDigitIndex)
                     {
-                        if (!System.DateTime.TryParse(_cells.GetValue(_positions[DATECELL].CellPosition).ToString().Substring(i3, i4 - i3 + 1), out _valueDate))
+                        if (!System.DateTime.TryParse(_cells.GetValue(_positions[DATECELL].CellPosition).ToString().Substring(firstDigitIndex, lastDigitIndex - firstDigitIndex + 1), out _valueDate))
                         {
                             throw new System.Exception(
-                                    "cannot parse cell value as a valid date. "+ _cells.GetValue(_positions[DATECELL].CellPosition).ToString().Substring(i3, i4 - i3 + 1));
+                                    "cannot parse cell value as a valid date. "+ _cells.GetValue(_positions[DATECELL].CellPosition).ToString().Substring(firstDigitIndex, lastDigitIndex - firstDigitIndex + 1));
                         }
                     }
                     else
@@ -535,9 +535,9 @@ namespace DorraLix
 
         private void SetDebitCredit(Logger logger, bool pIsCreditCard)
         {
-            string s = "credit";
-            // s and cellidx are changed before each parse, so the error log names the cell that
-            // failed.
+            string cellName = "credit";
+            // cellName and cellidx are changed before each parse, so the error log names the cell
+            // that failed.
             uint cellidx = CREDITCELL;
             try
             {
@@ -558,7 +558,7 @@ namespace DorraLix
                 {
                     if (dval < 0)
                     {
-                        s = "debit";
+                        cellName = "debit";
                         cellidx = DEBITCELL;
                         _debit = System.Math.Abs(dval);
                     }
@@ -569,7 +569,7 @@ namespace DorraLix
                 }
                 else
                 {
-                    s = "debit";
+                    cellName = "debit";
                     cellidx = DEBITCELL;
                     _debit = dval;
                     // With separate columns the debit keeps its parsed sign, and the credit is
@@ -580,7 +580,7 @@ namespace DorraLix
                     }
                     else
                     {
-                        s = "credit";
+                        cellName = "credit";
                         cellidx = CREDITCELL;
                         dval = GetSum(_positions[CREDITCELL].CellPosition);
                         _credit = dval;
@@ -589,10 +589,10 @@ namespace DorraLix
             }
             catch (System.Exception spe)
             {
-                logger.Log("RowData.SetDebitCredit", LoggingEventLevel.Error, "Error assigning " + s + " on " + _rowId + ":  " + spe.Message);
+                logger.Log("RowData.SetDebitCredit", LoggingEventLevel.Error, "Error assigning " + cellName + " on " + _rowId + ":  " + spe.Message);
                 if (_cells.GetValue(_positions[cellidx].CellPosition) != null)
                 {
-                    logger.Log("RowData.SetDebitCredit", LoggingEventLevel.ConfidentialError, _rowId + ", " + s + " cell value:  " + _cells.GetValue(_positions[cellidx].CellPosition).ToString());
+                    logger.Log("RowData.SetDebitCredit", LoggingEventLevel.ConfidentialError, _rowId + ", " + cellName + " cell value:  " + _cells.GetValue(_positions[cellidx].CellPosition).ToString());
                 }
                 _errorGettingPages = true;
             }
@@ -607,30 +607,30 @@ namespace DorraLix
             }
             try
             {
-                string s = "";
+                string referenceText = "";
                 if (_cells.GetValue(_positions[REFERENCECELL].CellPosition) == null)
                 {
                     logger.Log("RowData.RowData", LoggingEventLevel.Warning, "Missing reference on " + _rowId + ":  null cell value");
                 }
                 else
                 {
-                    s = _cells.GetValue(_positions[REFERENCECELL].CellPosition).ToString();
+                    referenceText = _cells.GetValue(_positions[REFERENCECELL].CellPosition).ToString();
                 }
                 // Only the last 10 characters are kept, e.g. "ABC0001234567890" becomes
                 // "1234567890"; a numeric reference is then reparsed, which drops leading zeros,
                 // so "0000012345" becomes "12345".
-                if (s.Length > 10)
+                if (referenceText.Length > 10)
                 {
-                    s = s.Substring(s.Length - 10, 10);
+                    referenceText = referenceText.Substring(referenceText.Length - 10, 10);
                 }
                 long lv = 0;
-                if (long.TryParse(s, out lv))
+                if (long.TryParse(referenceText, out lv))
                 {
                     _reference = lv.ToString();
                 }
                 else
                 {
-                    _reference = s;
+                    _reference = referenceText;
                 }
             }
             catch (System.Exception spe)
@@ -695,15 +695,15 @@ namespace DorraLix
                     // stays on one line of the tab-separated output.
                     _description = _description.Replace("\"", "").Replace("\r\n", " ");
                 }
-                string izcer = "";
-                _description = FileManager.RenderUnicodeControlCharacters(_description, ref izcer);
-                // A non-empty izcer is a report from the rendering call, logged as a warning; it
-                // does not fail the row.
-                if (izcer != "")
+                string renderMessage = "";
+                _description = FileManager.RenderUnicodeControlCharacters(_description, ref renderMessage);
+                // A non-empty renderMessage is a report from the rendering call, logged as a warning;
+                // it does not fail the row.
+                if (renderMessage != "")
                 {
                     logger.Log("RowData.SetDescription", LoggingEventLevel.Warning,
-                        (izcer.StartsWith("Exception") ? "FileManager.RenderUnicodeControlCharacters " : "FileManager.RenderUnicodeControlCharacters reported: ")
-                        + izcer);
+                        (renderMessage.StartsWith("Exception") ? "FileManager.RenderUnicodeControlCharacters " : "FileManager.RenderUnicodeControlCharacters reported: ")
+                        + renderMessage);
                 }
                 // Descriptions longer than 80 characters are cut to 80 after rendering, so the
                 // limit applies to the final text.
@@ -728,10 +728,10 @@ namespace DorraLix
             decimal dval = 0;
             // The cell may hold several space-separated tokens; the first token that parses as a
             // decimal wins, and 0 is returned when none parses.
-            string[] sArr = _cells.GetValue(cellindex).ToString().Split(' ');              //BambiBank      Extracting ('money value').<multiple tokens>
-            foreach (string cell in sArr)
+            string[] tokens = _cells.GetValue(cellindex).ToString().Split(' ');              //BambiBank      Extracting ('money value').<multiple tokens>
+            foreach (string token in tokens)
             {
-                if (FileManager.TryParseDecimal(cell, out dval))
+                if (FileManager.TryParseDecimal(token, out dval))
                 {
                     return dval;
                 }
