@@ -166,9 +166,9 @@ namespace DorraLix
                         {
                             _cells.SetValue(cell.innerText.Trim(), i);
                         }
-                        catch (System.Exception spe)
+                        catch (System.Exception e)
                         {
-                            logger.Log("RowData.RowData", LoggingEventLevel.Error, rowId + ", cell init:  " + spe.Message);
+                            logger.Log("RowData.RowData", LoggingEventLevel.Error, rowId + ", cell init:  " + e.Message);
                             _errorGettingPages = true;
                             return;
                         }
@@ -186,9 +186,9 @@ namespace DorraLix
                         {
                             _cells.SetValue(cell.InnerText.Trim(), i);
                         }
-                        catch (System.Exception spe)
+                        catch (System.Exception e)
                         {
-                            logger.Log("RowData.RowData", LoggingEventLevel.Error, rowId + ", cell init:  " + spe.Message);
+                            logger.Log("RowData.RowData", LoggingEventLevel.Error, rowId + ", cell init:  " + e.Message);
                             _errorGettingPages = true;
                             return;
                         }
@@ -212,9 +212,9 @@ namespace DorraLix
                         return;
                     }
                 }
-                catch (System.Exception spe)
+                catch (System.Exception e)
                 {
-                    logger.Log("RowData.RowData", LoggingEventLevel.Error, rowId + ", row validation:  " + spe.Message);
+                    logger.Log("RowData.RowData", LoggingEventLevel.Error, rowId + ", row validation:  " + e.Message);
                     _errorGettingPages = true;
                     return;
                 }
@@ -300,18 +300,18 @@ namespace DorraLix
                     }
                 }
             }
-            catch (System.Exception spe)
+            catch (System.Exception e)
             {
                 // i equals _positions.Length only when the loop has already finished, so
                 // _positions[i] is read only while it is in range.
                 if (i < _positions.Length)
                 {
                     logger.Log("RowData.RowData", LoggingEventLevel.Error, rowId + ", positions[" + i.ToString() + "].CellPosition : "
-                        + _positions[i].CellPosition.ToString() + ", cells.Length : " + _cells.Length.ToString() + "  " + spe.Message);
+                        + _positions[i].CellPosition.ToString() + ", cells.Length : " + _cells.Length.ToString() + "  " + e.Message);
                 }
                 else
                 {
-                    logger.Log("RowData.RowData", LoggingEventLevel.Error, rowId + "  " + spe.Message);
+                    logger.Log("RowData.RowData", LoggingEventLevel.Error, rowId + "  " + e.Message);
                 }
                 _errorGettingPages = true;
                 return;
@@ -376,9 +376,9 @@ namespace DorraLix
                     }
                 }
             }
-            catch (System.Exception spe)
+            catch (System.Exception e)
             {
-                logger.Log("RowData.RowData", LoggingEventLevel.Error, "Error handling valueDate on " + rowId + ":  " + spe.Message);
+                logger.Log("RowData.RowData", LoggingEventLevel.Error, "Error handling valueDate on " + rowId + ":  " + e.Message);
                 _errorGettingPages = true;
                 return;
             }
@@ -522,9 +522,9 @@ namespace DorraLix
                 }
 
             }
-            catch (System.Exception spe)
+            catch (System.Exception e)
             {
-                logger.Log("RowData.SetValueDate", LoggingEventLevel.Error, "Error assigning valueDate on " + _rowId + ":  " + spe.Message);
+                logger.Log("RowData.SetValueDate", LoggingEventLevel.Error, "Error assigning valueDate on " + _rowId + ":  " + e.Message);
                 if (_cells.GetValue(_positions[DATECELL].CellPosition) != null)
                 {
                     logger.Log("RowData.SetValueDate", LoggingEventLevel.ConfidentialError, _rowId + ", valueDate cell value:  " + _cells.GetValue(_positions[DATECELL].CellPosition).ToString());
@@ -587,9 +587,9 @@ namespace DorraLix
                     }
                 }
             }
-            catch (System.Exception spe)
+            catch (System.Exception e)
             {
-                logger.Log("RowData.SetDebitCredit", LoggingEventLevel.Error, "Error assigning " + cellName + " on " + _rowId + ":  " + spe.Message);
+                logger.Log("RowData.SetDebitCredit", LoggingEventLevel.Error, "Error assigning " + cellName + " on " + _rowId + ":  " + e.Message);
                 if (_cells.GetValue(_positions[cellidx].CellPosition) != null)
                 {
                     logger.Log("RowData.SetDebitCredit", LoggingEventLevel.ConfidentialError, _rowId + ", " + cellName + " cell value:  " + _cells.GetValue(_positions[cellidx].CellPosition).ToString());
@@ -633,9 +633,9 @@ namespace DorraLix
                     _reference = referenceText;
                 }
             }
-            catch (System.Exception spe)
+            catch (System.Exception e)
             {
-                logger.Log("RowData.SetReference", LoggingEventLevel.Error, "Error assigning _reference on " + _rowId + ":  " + spe.Message);
+                logger.Log("RowData.SetReference", LoggingEventLevel.Error, "Error assigning _reference on " + _rowId + ":  " + e.Message);
                 if (_cells.GetValue(_positions[REFERENCECELL].CellPosition) != null)
                 {
                     logger.Log("RowData.SetReference", LoggingEventLevel.ConfidentialError, _rowId + ", Reference cell value:  " + _cells.GetValue(_positions[REFERENCECELL].CellPosition).ToString());
@@ -668,9 +668,9 @@ namespace DorraLix
                     }
                 }
             }
-            catch (System.Exception spe)
+            catch (System.Exception e)
             {
-                logger.Log("RowData.SetBalance", LoggingEventLevel.Error, "Error assigning _balance on " + _rowId + ":  " + spe.Message);
+                logger.Log("RowData.SetBalance", LoggingEventLevel.Error, "Error assigning _balance on " + _rowId + ":  " + e.Message);
                 if (_cells.GetValue(_positions[BALANCECELL].CellPosition) != null)
                 {
                     logger.Log("RowData.SetBalance", LoggingEventLevel.ConfidentialError, _rowId + ", Balance cell value:  " + _cells.GetValue(_positions[BALANCECELL].CellPosition).ToString());
@@ -712,9 +712,9 @@ namespace DorraLix
                     _description = _description.Substring(0, MAXDESCRIPTIONLEN);
                 }
             }
-            catch (System.Exception spe)
+            catch (System.Exception e)
             {
-                logger.Log("RowData.SetDescription", LoggingEventLevel.Error, "Error assigning _description on " + _rowId + ":  " + spe.Message);
+                logger.Log("RowData.SetDescription", LoggingEventLevel.Error, "Error assigning _description on " + _rowId + ":  " + e.Message);
                 if (_cells.GetValue(_positions[DESCRIPTIONCELL1].CellPosition) != null)
                 {
                     logger.Log("RowData.SetDescription", LoggingEventLevel.ConfidentialError, _rowId + ", Description cell value:  " + _cells.GetValue(_positions[DESCRIPTIONCELL1].CellPosition).ToString());
@@ -787,9 +787,9 @@ namespace DorraLix
                 this._debit += pDebit;
                 this._description += pDescription;
             }
-            catch (System.Exception spe)
+            catch (System.Exception e)
             {
-                pLogger.Log("RowData.SetDiscount", LoggingEventLevel.Error, spe.Message);
+                pLogger.Log("RowData.SetDiscount", LoggingEventLevel.Error, e.Message);
                 return false;
             }
             return true;
