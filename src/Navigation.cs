@@ -138,12 +138,12 @@ namespace DorraLix
             foreach (System.Data.DataRow row in _SuccessLoginUrlTable.Rows)
             {
                 bool found = false;
-                string s = "";
+                string matchText = "";
                 // the row is about the Success_Url
                 if (!String.IsNullOrEmpty(row["Success_Url"].ToString()) && pUrl.StartsWith(row["Success_Url"].ToString()))
                 {
                     found = true;
-                    s = "Found matching Success_Url ";
+                    matchText = "Found matching Success_Url ";
                 }
 
                 // if Alt_Login_Parameter_Action_Type is specified (not null), try to identify HtmlElement 
@@ -153,16 +153,16 @@ namespace DorraLix
                     // When an element condition is given, the URL match alone is not enough, so
                     // the element check has to confirm it.
                     found = false;
-                    ActionType actionValueEx = (ActionType)row["Alt_Login_Parameter_Action_Type"];
+                    ActionType altActionType = (ActionType)row["Alt_Login_Parameter_Action_Type"];
                     // Reset for each row so that a frame choice from an earlier row does not carry
                     // over.
                     _UseCurrent_Frame = false;
-                    if (actionValueEx == ActionType.GetParentElementCurrentFrame)
+                    if (altActionType == ActionType.GetParentElementCurrentFrame)
                     {
                         _UseCurrent_Frame = true;
                     }
                     HtmlElement element = null;
-                    switch (actionValueEx)
+                    switch (altActionType)
                     {
                         case ActionType.GetParentElementCurrentFrame:
                         case ActionType.GetParentElement:
@@ -170,7 +170,7 @@ namespace DorraLix
                             if (element != null)
                             {
                                 found = true;
-                                s += ", matching element ";
+                                matchText += ", matching element ";
                             }
                             else
                                 _Logger.Log("Navigation.IsSuccessLogin", LoggingEventLevel.None, "element not found.");
@@ -179,12 +179,12 @@ namespace DorraLix
                             // Splitting on both the separator and "=" flattens the pairs into one
                             // list of alternating names and values. Empty pieces are dropped.
                             string[] attributes = row["Alt_Login_Parameter_Value"].ToString().Split(new string[] { Navigation.SEPARATOR, "=" }, StringSplitOptions.RemoveEmptyEntries);
-                            bool elementCheckedInOldFrame = false; // will be set by the called method
-                            element = GetElementByAttributes(attributes, ref elementCheckedInOldFrame, false);
+                            bool elementFound = false; // will be set by the called method
+                            element = GetElementByAttributes(attributes, ref elementFound, false);
                             if (element != null)
                             {
                                 found = true;
-                                s += ", matching element ";
+                                matchText += ", matching element ";
                             }
                             else
                                 _Logger.Log("Navigation.IsSuccessLogin", LoggingEventLevel.None, "element not found.");
@@ -229,19 +229,19 @@ namespace DorraLix
                     // 0-4 and 5-12.
                     if (action.Contains("StartAt") && action.Contains("Manual") && _NavigationRanges.Count == 0)
                     {
-                        int i1 = action.IndexOf("(") + 1;
-                        int i2 = action.IndexOf("-") - i1;
+                        int numberStart = action.IndexOf("(") + 1;
+                        int numberLength = action.IndexOf("-") - numberStart;
                         uint navRange1 = 0;
                         uint navRange2 = 0;
-                        if (uint.TryParse(action.Substring(i1, i2), out navRange1))
+                        if (uint.TryParse(action.Substring(numberStart, numberLength), out navRange1))
                         {
-                            i1 = i1 + i2 + 1;
-                            i2 = action.IndexOf(",") - i1;
-                            if (uint.TryParse(action.Substring(i1, i2), out navRange2))
+                            numberStart = numberStart + numberLength + 1;
+                            numberLength = action.IndexOf(",") - numberStart;
+                            if (uint.TryParse(action.Substring(numberStart, numberLength), out navRange2))
                             {
                                 if (navRange1 > 0)
-                                    _NavigationRanges.Add(new Range((uint)0, navRange1 - 1));
-                                _NavigationRanges.Add(new Range((uint)navRange1, navRange2));
+                                    _NavigationRanges.Add(new Range(0, navRange1 - 1));
+                                _NavigationRanges.Add(new Range(navRange1, navRange2));
                                 if (_NavigationRanges.Count > 0)
                                 {
                                     _NavigationRanges.Sort();
@@ -270,7 +270,7 @@ namespace DorraLix
                     }
                     // This measures from the submit click, where _LoadMsgTimingStart is set.
                     _InitialLoadTime = DateTime.Now - _LoadMsgTimingStart;
-                    _Logger.Log("Navigation.IsSuccessLogin", LoggingEventLevel.Information, s + "and Currency_code. _InitialLoadTime=" + _InitialLoadTime.ToString());
+                    _Logger.Log("Navigation.IsSuccessLogin", LoggingEventLevel.Information, matchText + "and Currency_code. _InitialLoadTime=" + _InitialLoadTime.ToString());
                     _SuccessLoginUrl = pUrl;
                     _FrameCount = _WebBrowser.Document.Window.Frames.Count;
 
@@ -341,8 +341,8 @@ namespace DorraLix
                     {
                         _Logger.Log("Navigation.NavigateStart", LoggingEventLevel.Error, "No rows returned by _Service.navigateToAccountNumber(bankId=" + _BankId.ToString() + ", loginUrlId=" + _LoginUrlId.ToString() + ")");
                         _ReturnCode = ReturnCode.Failure;
-                        string mes1 = "לא התקבלה טבלת צעדי בחירת החשבון עבור קוד בנק " + _BankId.ToString() + ".\nיתכן שלא מוגדרת בחירת חשבון בבנק זה, או שאירעה תקלה.";
-                        StopProcess(0, mes1);
+                        string message = "לא התקבלה טבלת צעדי בחירת החשבון עבור קוד בנק " + _BankId.ToString() + ".\nיתכן שלא מוגדרת בחירת חשבון בבנק זה, או שאירעה תקלה.";
+                        StopProcess(0, message);
                         return;
                     }
                 }
@@ -664,9 +664,9 @@ namespace DorraLix
             return GetElementByAttributes(ElemCollection, attributes, ref found, singleResult, ElementAssociation.NULL);
         }
 
-        private HtmlElement GetRowAsHtmlElement(HtmlElement table, mshtml.IHTMLElement row_)
+        private HtmlElement GetRowAsHtmlElement(HtmlElement table, mshtml.IHTMLElement row)
         {
-            return GetRowAsHtmlElement(table, row_, 0);
+            return GetRowAsHtmlElement(table, row, 0);
         }
     }
 }
