@@ -41,9 +41,9 @@ namespace DorraLix
                 DateValueFormat = pElementDef.Substring(pElementDef.IndexOf("EndDate(\"") + "EndDate(\"".Length, pElementDef.IndexOf("\")", pElementDef.IndexOf("EndDate(\"") + "EndDate(\"".Length) - pElementDef.IndexOf("EndDate(\"") - "EndDate(\"".Length);
                 Date = DateTime.Now.AddDays(_DaysForEndDate);
             }
-            string path;
+            string dateAttribute;
             string[] stepParts = pElementDef.Split(new string[] { SEPARATOR, "=" }, StringSplitOptions.RemoveEmptyEntries);
-            path = "";
+            dateAttribute = "";
             int skipIndex = -1;
             int skipStep = 1;
             int j = 0;
@@ -59,9 +59,9 @@ namespace DorraLix
                     if (skipStep == 2)
                     {
                         skipIndex = j - 1;
-                        // The attribute name paired with the date is kept in path, so the tag-name
-                        // branch below can compare that attribute with the formatted date.
-                        path = stepParts[j - 1];
+                        // The attribute name paired with the date is kept in dateAttribute, so the
+                        // tag-name branch below can compare that attribute with the formatted date.
+                        dateAttribute = stepParts[j - 1];
                     }
                     else
                     {
@@ -73,8 +73,8 @@ namespace DorraLix
             }
             if (skipIndex > -1)
             {
-                string pathStep = "";
-                FileManager.RemoveArrayMembers(ref stepParts, skipIndex, skipStep, ref pathStep);
+                string errorMessage = "";
+                FileManager.RemoveArrayMembers(ref stepParts, skipIndex, skipStep, ref errorMessage);
                 pElementDef = "";
                 string pathSep = SEPARATOR;
                 // Rebuilds the definition with SEPARATOR and "=" alternating: name, "=", value,
@@ -98,12 +98,12 @@ namespace DorraLix
             // The tag-name path is taken only when an attribute name was paired with the date.
             // Otherwise the rebuilt definition is resolved by GetInnerElement, with the formatted
             // date passed in.
-            if (stepParts[0].ToLower() == "tagname" && path != "")
+            if (stepParts[0].ToLower() == "tagname" && dateAttribute != "")
             {
                 HtmlElementCollection nextStepElemsByTagName = pContainer.GetElementsByTagName(stepParts[1]);
                 foreach (HtmlElement i in nextStepElemsByTagName)
                 {
-                    if (i.GetAttribute(path) == Date.ToString(DateValueFormat))
+                    if (i.GetAttribute(dateAttribute) == Date.ToString(DateValueFormat))
                     {
                         result = true;
                         DateElem = i;
