@@ -94,7 +94,7 @@ namespace DorraLix
                 // the tag name and SEPARATOR.
                 string elemDef = elementDef.Substring(elementDef.LastIndexOf('>') + 1);
 
-                string action = "action definition must contain =^CCNumber or =^AccountNumber";
+                string errorLogText = "action definition must contain =^CCNumber or =^AccountNumber";
                 string cannotFindCreditCardMsg = "לא נמצא כרטיס האשראי המבוקש. לא צוין סוג הפעולה בהגדרות בשרת דפי הבנק של אקמה";
                 HtmlElement creditCard = null;
                 if (pAction.Contains("^CCNumber"))
@@ -102,13 +102,13 @@ namespace DorraLix
                     // The card is matched by its identification wrapped in '%'. An account is
                     // matched by the account number as given.
                     creditCard = GetInnerElement(elementDef, _PrevStepElem, "%" + _CCIdentification + "%");
-                    action = "Cannot find the CC element for " + _CCIdentification;
+                    errorLogText = "Cannot find the CC element for " + _CCIdentification;
                     cannotFindCreditCardMsg = "לא נמצא כרטיס האשראי המבוקש" + " (" + _CCIdentification + ").\nיש להזין את הספרות האחרונות של כרטיס האשראי בהתאם לבנק/חברת האשראי בשדה המתאים בהגדרות -> חשבונות בנק.";
                 }
                 else if (pAction.Contains("^AccountNumber"))
                 {
                     creditCard = GetInnerElement(elementDef, _PrevStepElem, _AccountNumber);
-                    action = "Cannot find the account element for " + _AccountNumber;
+                    errorLogText = "Cannot find the account element for " + _AccountNumber;
                     cannotFindCreditCardMsg = "לא נמצא החשבון המבוקש עבור כרטיס האשראי" + " (" + _AccountNumber + ").\nיש להזין את מספר/שם החשבון בהתאם לבנק/חברת האשראי בשדה המתאים בהגדרות -> חשבונות בנק.";
                 }
 
@@ -116,7 +116,7 @@ namespace DorraLix
                 // is shown.
                 if (creditCard == null)
                 {
-                    _Logger.Log("Navigation.InvokeEventsOnElementByContainerAndCCId", LoggingEventLevel.Error, action);
+                    _Logger.Log("Navigation.InvokeEventsOnElementByContainerAndCCId", LoggingEventLevel.Error, errorLogText);
                     MessageBox.Show(cannotFindCreditCardMsg, _Form.Text, MessageBoxButtons.OK, MessageBoxIcon.Error, MessageBoxDefaultButton.Button1, MessageBoxOptions.RtlReading | MessageBoxOptions.RightAlign);
                     _ReturnCode = ReturnCode.CannotFindCreditCard;
                     StopProcess();
@@ -377,25 +377,25 @@ namespace DorraLix
 									{
 										case "year":
 											errorMessage = "cannot parse date in " + parameters[par].Substring(elemIndex1 + 2, parameters[par].Length - elemIndex1 - 2);
-											int intValue = 0;
-											int intValue1 = 0;
-											int intValue2 = 0;
-											GetDateMembers(parameterValues[par].ToString(), out intValue, out intValue1, out intValue2);
-											parameterValues[par] = intValue.ToString();
+											int year = 0;
+											int month = 0;
+											int day = 0;
+											GetDateMembers(parameterValues[par].ToString(), out year, out month, out day);
+											parameterValues[par] = year.ToString();
 											break;
 										case "month":
-											intValue = 0;
-											intValue1 = 0;
-											intValue2 = 0;
-											GetDateMembers(parameterValues[par].ToString(), out intValue, out intValue1, out intValue2);
-											parameterValues[par] = intValue1.ToString();
+											year = 0;
+											month = 0;
+											day = 0;
+											GetDateMembers(parameterValues[par].ToString(), out year, out month, out day);
+											parameterValues[par] = month.ToString();
 											break;
 										case "day":
-											intValue = 0;
-											intValue1 = 0;
-											intValue2 = 0;
-											GetDateMembers(parameterValues[par].ToString(), out intValue, out intValue1, out intValue2);
-											parameterValues[par] = intValue2.ToString();
+											year = 0;
+											month = 0;
+											day = 0;
+											GetDateMembers(parameterValues[par].ToString(), out year, out month, out day);
+											parameterValues[par] = day.ToString();
 											break;
 										default:
 											break;
