@@ -21,8 +21,8 @@ namespace DorraLix
             {
                 // Splitting on both SEPARATOR and "=" yields a flat key, value, key, value array.
                 string[] attrs = elementDef.Split(new string[] { Navigation.SEPARATOR, "=" }, StringSplitOptions.RemoveEmptyEntries);
-                bool blnMadeComboBoxSelection = false;
-                selectObj = GetElementByAttributes(attrs, ref blnMadeComboBoxSelection, useCurrent_Frame);
+                bool found = false;
+                selectObj = GetElementByAttributes(attrs, ref found, useCurrent_Frame);
             }
             else
                 selectObj = GetElementById(elementDef, useCurrent_Frame, restartStep_Or_Process);
@@ -49,13 +49,13 @@ namespace DorraLix
                 if (actionType == ActionType.SelectAccountById || actionType == ActionType.SelectAccountByIdIframe || actionType == ActionType.SelectCCByAttributes)
                 {
                     bool selectedOption = false, selectedSplitInnerElem = false;
-                    int algoElemTotal = 0;
+                    int elemTotal = 0;
                     int optionTotal= 0;
                     if (selectObj != null)
                     {
                         foreach (HtmlElement elem in selectObj.Children)
                         {
-                            algoElemTotal++;
+                            elemTotal++;
                             if (elem.TagName.ToUpper() == "OPTION")
                             {
                                 optionTotal++;
@@ -79,23 +79,23 @@ namespace DorraLix
                             {
                                 if (elem.Id == optionData)
                                 {
-                                    foreach (string subInnerElem in pAction.Split(' '))
+                                    foreach (string actionToken in pAction.Split(' '))
                                     {
                                         // Tokens that are substrings of "ValidateLog", such as
                                         // "Validate", "Log" or an empty token from a double space,
                                         // are flags and are not invoked on the element.
-                                        if (!"ValidateLog".Contains(subInnerElem))
+                                        if (!"ValidateLog".Contains(actionToken))
                                         {
-                                            if (subInnerElem.StartsWith("clickUniqueTagName="))
+                                            if (actionToken.StartsWith("clickUniqueTagName="))
                                             {
                                                 // The text after "clickUniqueTagName=" is a tag
                                                 // name. Only the first element with that tag inside
                                                 // elem is clicked.
-                                                HtmlElementCollection innerElems = elem.GetElementsByTagName(subInnerElem.Substring("clickUniqueTagName=".Length, subInnerElem.Length - "clickUniqueTagName=".Length));
+                                                HtmlElementCollection innerElems = elem.GetElementsByTagName(actionToken.Substring("clickUniqueTagName=".Length, actionToken.Length - "clickUniqueTagName=".Length));
                                                 HtmlElement innerElemToClick = innerElems.Count > 0 ? innerElems[0] : null;
                                                 if (innerElemToClick == null)
                                                 {
-                                                    this.Logger.Log("Navigation.NavigateSelectStep", LoggingEventLevel.Error, "no " + subInnerElem.Substring("clickUniqueTagName=".Length, subInnerElem.Length - "clickUniqueTagName=".Length).ToUpper() + " element found within element " + elem.Id);
+                                                    this.Logger.Log("Navigation.NavigateSelectStep", LoggingEventLevel.Error, "no " + actionToken.Substring("clickUniqueTagName=".Length, actionToken.Length - "clickUniqueTagName=".Length).ToUpper() + " element found within element " + elem.Id);
                                                     if (actionType == ActionType.SelectCCByAttributes)
                                                         _ReturnCode = ReturnCode.CannotFindCreditCard;
                                                     else
@@ -107,7 +107,7 @@ namespace DorraLix
                                                     innerElemToClick.InvokeMember("click");
                                             }
                                             else
-                                                elem.InvokeMember(subInnerElem);
+                                                elem.InvokeMember(actionToken);
                                             selectedSplitInnerElem = true;
                                             selectedOption = true;
                                         }
@@ -135,11 +135,11 @@ namespace DorraLix
                     {
                         if(actionType == ActionType.SelectCCByAttributes)
                         {
-                            _Logger.Log("Navigation.NavigateSelectStep", LoggingEventLevel.Warning, elementDef + " does not contain the credit card digits (" + lookFor + "). Searched thru " + algoElemTotal + " elements, of which " + optionTotal + " are 'option' elements. Cannot select the required CC.");
+                            _Logger.Log("Navigation.NavigateSelectStep", LoggingEventLevel.Warning, elementDef + " does not contain the credit card digits (" + lookFor + "). Searched thru " + elemTotal + " elements, of which " + optionTotal + " are 'option' elements. Cannot select the required CC.");
                             _ReturnCode = ReturnCode.CannotFindCreditCard;
                             MessageBox.Show("לא נמצא כרטיס האשראי המבוקש (" + _CCIdentification + ").\nיש להזין בדיוק 4 ספרות אחרונות של כרטיס האשראי בשדה המתאים בהגדרות -> חשבונות בנק.", _Form.Text, MessageBoxButtons.OK, MessageBoxIcon.Error, MessageBoxDefaultButton.Button1, MessageBoxOptions.RightAlign | MessageBoxOptions.RtlReading);
                         }else{
-                        _Logger.Log("Navigation.NavigateSelectStep", LoggingEventLevel.Warning, elementDef + " does not contain the account number (" + optionData + "). Searched thru " + algoElemTotal + " elements, of which " + optionTotal + " are 'option' elements. Cannot select the required account.");
+                        _Logger.Log("Navigation.NavigateSelectStep", LoggingEventLevel.Warning, elementDef + " does not contain the account number (" + optionData + "). Searched thru " + elemTotal + " elements, of which " + optionTotal + " are 'option' elements. Cannot select the required account.");
                         _ReturnCode = ReturnCode.CannotFindAccount;
                         MessageBox.Show("לא נמצא החשבון המבוקש (" + _AccountNumber + ").\nיש להגדיר מספר חשבון בנק בתוכנה בדיוק כפי שהוא מוגדר בבנק.", _Form.Text, MessageBoxButtons.OK, MessageBoxIcon.Error, MessageBoxDefaultButton.Button1, MessageBoxOptions.RightAlign | MessageBoxOptions.RtlReading);
                             }
@@ -324,12 +324,12 @@ namespace DorraLix
             HtmlElement containerElem = null, inputElem = null;
             try
             {
-                HtmlElement unknownTag = _PrevStepElem;
+                HtmlElement rowsParent = _PrevStepElem;
                 // A table whose only child is a TBODY is stepped into so its rows are scanned
                 // directly.
                 if(_PrevStepElem.Children.Count==1 && _PrevStepElem.Children[0].TagName=="TBODY")
-                    unknownTag = _PrevStepElem.Children[0];
-                foreach (HtmlElement elem in unknownTag.Children)
+                    rowsParent = _PrevStepElem.Children[0];
+                foreach (HtmlElement elem in rowsParent.Children)
                 {
                     if(elem.TagName == "TR")
                     {
@@ -388,7 +388,7 @@ namespace DorraLix
                 if (pAction.Contains("Log"))
                 {
                     StringBuilder logResult = new StringBuilder("Account checkbox checked.");
-                    foreach (HtmlElement elem in unknownTag.Children)
+                    foreach (HtmlElement elem in rowsParent.Children)
                     {
                         logResult.Append("\t");
                         logResult.Append(elem.InnerText + "=");
@@ -446,8 +446,8 @@ namespace DorraLix
                 // position and the number of DOWN keys sent. For example, "row_4" gives 4.
                 // int.Parse throws if the suffix is not numeric, and the catch below then stops
                 // the process.
-                string parentElemId = accountElem.Parent.Id.Substring(accountElem.Parent.Id.LastIndexOf('_') + 1);
-                int parentElemIndex = int.Parse(parentElemId);
+                string parentIdSuffix = accountElem.Parent.Id.Substring(accountElem.Parent.Id.LastIndexOf('_') + 1);
+                int parentElemIndex = int.Parse(parentIdSuffix);
 
 
                 string[] idInnerElems = pElementDef.Split(new string[] { Navigation.SEPARATOR }, StringSplitOptions.RemoveEmptyEntries);
@@ -498,7 +498,7 @@ namespace DorraLix
                             logResult.Append(elem.InnerText + "=");
                             // The option whose id ends with the same suffix as the account's
                             // parent is marked as selected in the log.
-                            if (elem.Id.EndsWith(parentElemId))
+                            if (elem.Id.EndsWith(parentIdSuffix))
                                 logResult.Append(" Selected");
                         }
                     }
