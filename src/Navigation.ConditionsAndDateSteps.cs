@@ -183,7 +183,7 @@ namespace DorraLix
                             sFormat[1] = sFormat[0];
 
                         string sElementDateValue = "";
-                        string valOfKamotHayamim = "";
+                        string dateText = "";
                         if (pAction.Contains("innerText"))
                             sElementDateValue = pElem.InnerText;
                         else
@@ -229,13 +229,13 @@ namespace DorraLix
                                 // "2023" becomes "01/01/2023", so it can be parsed as a date.
                                 if (sFormat[1] == "01/01/yyyy")
                                 {
-                                    valOfKamotHayamim = sFormat[1].Replace("yyyy", sElementDateValue);
+                                    dateText = sFormat[1].Replace("yyyy", sElementDateValue);
                                 }
                                 else
                                 {
-                                    valOfKamotHayamim = sElementDateValue;
+                                    dateText = sElementDateValue;
                                 }
-                                DateTime dateElem = DateTime.Parse(valOfKamotHayamim);
+                                DateTime dateElem = DateTime.Parse(dateText);
 
                                 _Logger.Log("Navigation.IsStateMeetsConditionNext", LoggingEventLevel.Trace, "dateElem (" + pElem.TagName + ") = " + dateElem.ToString("dd/MM/yyyy") + " (transformed to " + dateElem.ToString(sFormat[1]) + " for comparison); dateValue(requested) = " + dateValue.ToString("dd/MM/yyyy") + " (transformed to " + dateValue.ToString(sFormat[0]) + " for comparison)");
                                 // Round-tripping both dates through their formats cuts them to the
@@ -257,16 +257,16 @@ namespace DorraLix
                                 // 1st.
                                 if (sFormat[1] == "yyyy")
                                 {
-                                    valOfKamotHayamim = "01/01/" + sElementDateValue;
+                                    dateText = "01/01/" + sElementDateValue;
                                     sFormat[1] = "01/01/yyyy";
                                 }
                                 else
                                 {
-                                    valOfKamotHayamim = sElementDateValue;
+                                    dateText = sElementDateValue;
                                 }
 
-                                DateTime dateElem1 = DateTime.Parse(valOfKamotHayamim);
-                                dateElem = DateTime.Parse(dateElem1.ToString(sFormat[1]));
+                                dateElem = DateTime.Parse(dateText);
+                                dateElem = DateTime.Parse(dateElem.ToString(sFormat[1]));
                                 dateValue = DateTime.Parse(dateValue.ToString(sFormat[0]));
 
 
@@ -281,16 +281,16 @@ namespace DorraLix
                             case ">=":
                                 if (sFormat[1] == "yyyy")
                                 {
-                                    valOfKamotHayamim = "01/01/" + sElementDateValue;
+                                    dateText = "01/01/" + sElementDateValue;
                                     sFormat[1] = "01/01/yyyy";
                                 }
                                 else
                                 {
-                                    valOfKamotHayamim = sElementDateValue;
+                                    dateText = sElementDateValue;
                                 }
 
-                                DateTime dateElem2 = DateTime.Parse(valOfKamotHayamim);
-                                dateElem = DateTime.Parse(dateElem2.ToString(sFormat[1]));
+                                dateElem = DateTime.Parse(dateText);
+                                dateElem = DateTime.Parse(dateElem.ToString(sFormat[1]));
                                 dateValue = DateTime.Parse(dateValue.ToString(sFormat[0]));
 
 
@@ -342,14 +342,14 @@ namespace DorraLix
                         break;
 
                     int iDesc = 0;
-                    DateTime dDummy = DateTime.MinValue;
+                    DateTime prevValueDate = DateTime.MinValue;
                     foreach (RowData rowDataItem in this._BankPagesResultList)
                     {
-                        if (rowDataItem.ValueDate < dDummy)
+                        if (rowDataItem.ValueDate < prevValueDate)
                             break;
 
                         iDesc++;
-                        dDummy = rowDataItem.ValueDate;
+                        prevValueDate = rowDataItem.ValueDate;
                     }
 
                     if (iDesc < this._BankPagesResultList.Count)
@@ -397,14 +397,14 @@ namespace DorraLix
         private bool AdvanceToNextAction(ref int? pNextAction, ActionType pActionType, ConditionForNextAction pConditionNext, bool pFoundElem, string pAction, ArrayList pElements, CustomLogActionType pCustomLogType)
         {
             if (!pFoundElem)
-                return AdvanceToNextAction(ref pNextAction, pActionType, pConditionNext, pFoundElem, (HtmlElement)null, pCustomLogType);
+                return AdvanceToNextAction(ref pNextAction, pActionType, pConditionNext, pFoundElem, null, pCustomLogType);
 
             bool result = false;
             HtmlElement ele = null;
             foreach (Object elemObj in pElements)
             {
                 ele = (HtmlElement)elemObj;
-                if (!IsStateMeetsConditionNext(ref pNextAction, pConditionNext, pFoundElem, (HtmlElement)ele, pAction, ref result))
+                if (!IsStateMeetsConditionNext(ref pNextAction, pConditionNext, pFoundElem, ele, pAction, ref result))
                     return false;
 
                 if (result)
@@ -455,15 +455,15 @@ namespace DorraLix
         /// <summary>
         /// Exceptions from the DOM are logged and treated as not visible.
         /// </summary>
-        private bool IsVisible(HtmlElement Obj)
+        private bool IsVisible(HtmlElement elem)
         {
-            if (Obj == null)
+            if (elem == null)
                 return false;
 
             bool isVisible;
             try
             {
-                isVisible = isObjectAndAncestorsVisible(ref Obj);
+                isVisible = isObjectAndAncestorsVisible(ref elem);
             }
             catch (Exception ex)
             {
@@ -502,7 +502,7 @@ namespace DorraLix
                 {
                     if (elem == null)
                         continue;
-                    HtmlElement holder = (HtmlElement)elem;
+                    HtmlElement holder = elem;
                     if (hasAll)
                         result = result && isObjectAndAncestorsVisible(ref holder);
                     else
@@ -681,32 +681,32 @@ namespace DorraLix
             }
             else if (action == "set")
             {
-                string[] arrTmp = null;
-                string tmpStr;
+                string[] words = null;
+                string errorText;
                 DateTime newDate;
                 try
                 {
-                    arrTmp = elem.InnerText.Split(' ');
+                    words = elem.InnerText.Split(' ');
                 }
                 catch (Exception err)
                 {
                     // A missing or unreadable element stops the whole process with
                     // NavigationException.
-                    tmpStr = "";
+                    errorText = "";
                     if (string.IsNullOrEmpty(elem.Id))
                     {
-                        tmpStr = "The element could not be parsed in step " + _NavigationStep;
+                        errorText = "The element could not be parsed in step " + _NavigationStep;
                     }
                     else
                     {
-                        tmpStr = "Element " + elem.Id + " could not be parsed in step " + _NavigationStep;
+                        errorText = "Element " + elem.Id + " could not be parsed in step " + _NavigationStep;
                     }
-                    _Logger.Log("Navigation.CorrectDate", LoggingEventLevel.Error, tmpStr + ". Exception details: " + err.Message);
+                    _Logger.Log("Navigation.CorrectDate", LoggingEventLevel.Error, errorText + ". Exception details: " + err.Message);
                     _ReturnCode = ReturnCode.NavigationException;
                     StopProcess(0);
                     return;
                 }
-                foreach (string str in arrTmp)
+                foreach (string str in words)
                 {
                     if (DateTime.TryParse(str, out newDate))
                     {
@@ -735,10 +735,10 @@ namespace DorraLix
                 case ActionType.SetFromDateByAttributes:
                 case ActionType.SetToDateByAttributes:
                     string[] ElementAttributes = elementDef.Split(new String[] { Navigation.SEPARATOR, "=" }, StringSplitOptions.RemoveEmptyEntries);
-                    bool InCurrentFrame = false;
+                    bool found = false;
                     try
                     {
-                        elem = GetElementByAttributes(ElementAttributes, ref InCurrentFrame, true);
+                        elem = GetElementByAttributes(ElementAttributes, ref found, true);
                     }
                     catch (Exception err)
                     {
@@ -750,9 +750,9 @@ namespace DorraLix
             if (elem != null)
             {
                 bool validInt = false;
-                int tempNum = 0;
+                int actionDays = 0;
                 
-                validInt = int.TryParse(action, out tempNum);
+                validInt = int.TryParse(action, out actionDays);
                 HTMLInputTextElement ahtmlInput = null;
                 string curValue = "";
                 try
@@ -821,7 +821,7 @@ namespace DorraLix
                                 {
                                     // The delta is the text between the space after "(Today" and
                                     // the next ')', e.g. " -2)" gives -2.
-                                    int customDate = Int32.Parse(action.Substring(action.IndexOf(' ', Index_Dot) + 1,
+                                    int deltaDays = Int32.Parse(action.Substring(action.IndexOf(' ', Index_Dot) + 1,
                                         action.IndexOf(')', action.IndexOf(' ', Index_Dot)) - action.IndexOf(' ', Index_Dot) - 1));
 
                                     // The date part to cut starts at "(Today", or at an earlier
@@ -834,16 +834,16 @@ namespace DorraLix
 
                                         // With workdays, a target date on Saturday moves back one
                                         // day to Friday.
-                                        if (DateTime.Now.AddDays(customDate).DayOfWeek == DayOfWeek.Saturday )
-                                            customDate--; //if the delta forwards are going to land, and land on Saturday
+                                        if (DateTime.Now.AddDays(deltaDays).DayOfWeek == DayOfWeek.Saturday )
+                                            deltaDays--; //if the delta forwards are going to land, and land on Saturday
                                     }
 
                                     if (ahtmlInput != null)
                                     {
-                                        ahtmlInput.value = DateTime.Now.AddDays(customDate).ToString(dateFormat);
+                                        ahtmlInput.value = DateTime.Now.AddDays(deltaDays).ToString(dateFormat);
                                     }
                                     else
-                                        elem.SetAttribute("value", DateTime.Now.AddDays(customDate).ToString(dateFormat));
+                                        elem.SetAttribute("value", DateTime.Now.AddDays(deltaDays).ToString(dateFormat));
 
                                     Max_Char = action.IndexOf(')', action.IndexOf('(', Index_Dot + 6)) - Index_Dot + 1;
                                     Num_Of_Char_To_Replace = action.IndexOf(')', action.IndexOf('(', Index_Dot + 6)) - Start_Index + 1;
@@ -853,11 +853,11 @@ namespace DorraLix
                                 action = action.Remove(Start_Index, Num_Of_Char_To_Replace).Trim();
 
                                 bool OnChangeExist = false;
-                                foreach (String s in action.Split( new String[] { Navigation.SEPARATOR } , StringSplitOptions.RemoveEmptyEntries))
+                                foreach (String member in action.Split( new String[] { Navigation.SEPARATOR } , StringSplitOptions.RemoveEmptyEntries))
                                 {
-                                    OnChangeExist = s.ToLower() == "onchange";
+                                    OnChangeExist = member.ToLower() == "onchange";
 
-                                    elem.InvokeMember(s);
+                                    elem.InvokeMember(member);
                                 }
 
                                 // onchange is fired when it was not the last listed member, so the
@@ -920,8 +920,8 @@ namespace DorraLix
 
                                 // A numeric action only moves the start offset later, never
                                 // earlier.
-                                if (validInt && _DaysForStartDate <= tempNum)
-                                    _DaysForStartDate = tempNum;
+                                if (validInt && _DaysForStartDate <= actionDays)
+                                    _DaysForStartDate = actionDays;
 
                                 //Set value according to the provided selection
                                 SetDateFieldValue(DateTime.Now, _DaysForStartDate, action, elem, ahtmlInput, validInt);
