@@ -391,7 +391,7 @@ namespace DorraLix
             _LoadMsgId = elementDef;
             // Relies on the ActionType values for waits sitting exactly 23 above the matching
             // LoadMsgAlgorithm values. Reordering either enum breaks this mapping.
-            _LoadMsgAlg = (LoadMsgAlgorithm)((int)actionType - 23);
+            _LoadMsgAlg = (LoadMsgAlgorithm)((int)actionType - (int)ActionType.WaitForElementToDisappear);
 
             // The action field may hold several SEPARATOR-joined settings. They are scanned in
             // order, and a later one overwrites an earlier one.
